@@ -1,0 +1,43 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace TronGame.Classes.Player_Classes
+{
+    /// <summary>
+    /// A projectile that moves in a straight line at a constant velocity and counts down a lifetime
+    /// measured in updates.
+    /// </summary>
+    public class Bullet
+    {
+        Vector3 mPositon;
+        Vector3 mVelocity;
+
+        int mLifeTime;
+
+        public Vector3 GetPosition()
+        { return mPositon; }
+
+        public void SetPosition( Vector3 newPosition )
+        { mPositon = newPosition; }
+
+        public void UpdatePosition( float deltaTime)
+        {
+            // Velocity is in units per second when deltaTime is in seconds; for example, a
+            // velocity of 10 over 0.5 seconds moves the bullet 5 units.
+            mPositon += (mVelocity * deltaTime);
+        }
+
+        public void SetVelocity(Vector3 newVelocity)
+        { mVelocity = newVelocity; }
+
+        public int GetLifeTime()
+        { return mLifeTime; }
+        public void SetLifeTime( int newLifeTime)
+        { mLifeTime = newLifeTime; }
+        public void UpdateLifetime()
+        {
+            // Lifetime goes down by one per call and is not clamped, so it can go below zero.
+            mLifeTime--;
+        }
+    }
+}
