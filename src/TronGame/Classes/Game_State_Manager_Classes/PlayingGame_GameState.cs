@@ -12,6 +12,9 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 {
     class PlayingGame_GameState : Basic_GameState
     {
+        // The player list, the viewports and the sound arrays all hold four slots.
+        private const int NUMBER_OF_LOCAL_PLAYERS_IN_GAME = 4;
+
         // ENVIROMENT RELATED
         public Boolean dzMode;
         Model mEnviromentModel;
@@ -307,9 +310,9 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                             for (int l = 0; l < 10; ++l)
                             {
                                 // Particle arrays are indexed by ship type. Only Virus, Iso,
-                                // BlackGuard and Tron get systems at load, so the target's ship
-                                // type must be one of those.
-                                mExplode_ParticleSystem[(int)playerReference.GetShipType()].AddParticle(playerReference.GetPosition(), new Vector3(0.0f, 0.0f, 0.0f));
+                                // BlackGuard and Tron get systems at load, so a hit on any other
+                                // ship throws no cubes.
+                                mExplode_ParticleSystem[(int)playerReference.GetShipType()]?.AddParticle(playerReference.GetPosition(), new Vector3(0.0f, 0.0f, 0.0f));
                             }
 
                             // Health is checked after every hit, so several bullets in one frame

@@ -90,7 +90,7 @@ namespace TronGame.Classes.Player_Classes
             UpdateOrientation(deltaTime);
             // Only movement is limited to PlayingGame; bullets and ribbon segments keep updating
             // in every state.
-            if (mPlayerState == PlayerStates.PlayingGame)
+            if (mPlayerState == PlayerStates.PlayingGame_Alive)
             {
                 
                 mShip.UpdateVelocity(deltaTime);
@@ -241,7 +241,7 @@ namespace TronGame.Classes.Player_Classes
         public void UpdateCamera(float deltaTime)
         {
             // In any other state, such as dead, the camera position is left where it was.
-            if (mPlayerState == PlayerStates.PlayingGame || mPlayerState == PlayerStates.MainMenu_Ready || mPlayerState == PlayerStates.PlayingGame_OutOfBoundsHorizontal)
+            if (mPlayerState == PlayerStates.PlayingGame_Alive || mPlayerState == PlayerStates.MainMenu_Ready || mPlayerState == PlayerStates.PlayingGame_OutOfBoundsHorizontal)
             {
                 // Chase view: 40 units behind along the ship's Forward and 10 units up along its
                 // Up, so the offset turns with the ship.
@@ -257,7 +257,7 @@ namespace TronGame.Classes.Player_Classes
 
          public void UpdateVelocity(StageLimits stageLimits, float deltaTime)
         {
-            if (mPlayerState == PlayerStates.PlayingGame || mPlayerState == PlayerStates.MainMenu_Ready || mPlayerState == PlayerStates.PlayingGame_OutOfBoundsHorizontal)
+            if (mPlayerState == PlayerStates.PlayingGame_Alive || mPlayerState == PlayerStates.MainMenu_Ready || mPlayerState == PlayerStates.PlayingGame_OutOfBoundsHorizontal)
             {
                 mShip.UpdateVelocity(deltaTime);
             }
@@ -267,7 +267,7 @@ namespace TronGame.Classes.Player_Classes
          {
              // OutOfBoundsHorizontal is left out, so the ship keeps its heading while out of
              // bounds.
-             if (mPlayerState == PlayerStates.PlayingGame || mPlayerState == PlayerStates.MainMenu_Ready)
+             if (mPlayerState == PlayerStates.PlayingGame_Alive || mPlayerState == PlayerStates.MainMenu_Ready)
              {
                  mShip.UpdateOrientation(deltaTime, myActions);
              }
@@ -286,7 +286,7 @@ namespace TronGame.Classes.Player_Classes
         public void UpdateRibbon(float deltaTime)
         {
 
-            if (mPlayerState == PlayerStates.PlayingGame)
+            if (mPlayerState == PlayerStates.PlayingGame_Alive)
             {
                 // Counts down one per call while playing. The ribbon is left alone while the timer
                 // is above 0, and it is reset on every call once it reaches 0.
