@@ -60,10 +60,13 @@ namespace TronGame
         }
 
         /// <summary>
-        /// This is called when the game should draw itself.
+        /// This is called when the game should draw itself. The menu draws in 3D without clearing,
+        /// so the window's depth buffer is cleared here first.
         /// </summary>
         protected override void Draw(GameTime gameTime)
         {
+            GraphicsDevice.Clear(Color.Black);
+
             mCurrentGameState.Draw(gameTime.IsRunningSlowly);
 
             base.Draw(gameTime);

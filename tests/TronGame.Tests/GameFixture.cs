@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
@@ -115,14 +116,21 @@ namespace TronGame.Tests
         }
 
         /// <summary>
-        /// Player one joins with Space, keeps the jet it is offered, and starts with Enter (with
-        /// minus held too for the one-song mode). Returns the match once it is running.
+        /// From a fresh title screen player one joins with Space and keeps the jet it is offered.
         /// </summary>
-        public PlayingGame_GameState StartMatch(bool oneSongMode = false)
+        public void JoinPlayerOne()
         {
             Restart();
             Hold(Keys.Space);
             FramesUntil(() => ((Basic_GameState)mCurrentGameState).GetPlayer(PlayerIndex.One).GetState() == PlayerStates.MainMenu_Ready);
+        }
+
+        /// <summary>
+        /// Enter (with minus held too for the one-song mode) starts the match for the joined
+        /// players; returns it once it is running.
+        /// </summary>
+        public PlayingGame_GameState PressStart(bool oneSongMode = false)
+        {
             if (oneSongMode)
                 Hold(Keys.Enter, Keys.OemMinus);
             else
@@ -130,6 +138,22 @@ namespace TronGame.Tests
             FramesUntil(() => mCurrentGameState is PlayingGame_GameState);
             Hold();
             return (PlayingGame_GameState)mCurrentGameState;
+        }
+
+        public PlayingGame_GameState StartMatch(bool oneSongMode = false)
+        {
+            JoinPlayerOne();
+            return PressStart(oneSongMode);
+        }
+
+        /// <summary>
+        /// Counts the pixels of the last frame inside area that pass the test.
+        /// </summary>
+        public int CountPixels(Rectangle area, Func<Color, bool> test)
+        {
+            Color[] pixels = new Color[area.Width * area.Height];
+            GraphicsDevice.GetBackBufferData(area, pixels, 0, pixels.Length);
+            return pixels.Count(test);
         }
 
         /// <summary>

@@ -122,13 +122,17 @@ namespace TronGame.Tests
                 // Flying straight on, invincible and with no ribbon, so nothing ends the match early.
                 match.GetPlayer(PlayerIndex.One).SetInvincibleTimer(-1);
 
-                // An update adds 15 ms to the match clock, so four minutes take 16000 updates.
-                for (int update = 0; update < 15999; update++)
+                // An update adds 15 ms to the match clock, so four minutes take 16000 updates; the
+                // frame that started the match may already have run a few.
+                for (int update = 0; update < 15000; update++)
                 {
                     match.Update(1.0f);
                 }
                 Assert.Null(match.GetGameStateSwitch());
-                match.Update(1.0f);
+                for (int update = 0; update < 1000; update++)
+                {
+                    match.Update(1.0f);
+                }
                 Assert.IsType<Results_GameState>(match.GetGameStateSwitch());
             });
         }

@@ -32,20 +32,29 @@ namespace TronGame.Tests
         }
 
         [Fact]
-        public void SpaceJoinsAndEnterStartsAMatchForTheJoinedPlayer()
+        public void SpaceJoinsAndEnterStartsAMatchThatFacesTheArenaAndDraws()
         {
             mFixture.Run(game =>
             {
-                PlayingGame_GameState match = game.StartMatch();
+                // Player one's jet shows in its corner of the join screen.
+                game.JoinPlayerOne();
+                game.RunOneFrame();
+                Assert.True(game.CountPixels(new Rectangle(0, 0, 640, 360), pixel => pixel.R != 128) > 200);
 
-                Assert.Equal(PlayerStates.PlayingGame_Alive, match.GetPlayer(PlayerIndex.One).GetState());
+                PlayingGame_GameState match = game.PressStart();
+                Player one = match.GetPlayer(PlayerIndex.One);
+                Assert.Equal(PlayerStates.PlayingGame_Alive, one.GetState());
                 Assert.Equal(PlayerStates.MainMenu_WaitForInitalInput, match.GetPlayer(PlayerIndex.Two).GetState());
-                // The match draws and runs its own frames.
-                for (int frame = 0; frame < 5; frame++)
+                Vector3 towardTheCentre = Vector3.Normalize(new Vector3(0.0f, 800.0f, 0.0f) - one.GetPosition());
+                Assert.True(Vector3.Dot(one.GetOrientationMatrix().Forward, towardTheCentre) > 0.99f);
+
+                // The match draws its frames: the jet ahead of the chase camera shows.
+                for (int frame = 0; frame < 3; frame++)
                 {
                     game.RunOneFrame();
                 }
                 Assert.Same(match, game.mCurrentGameState);
+                Assert.True(game.CountPixels(new Rectangle(540, 440, 200, 120), pixel => pixel.R > 60) > 500);
             });
         }
     }

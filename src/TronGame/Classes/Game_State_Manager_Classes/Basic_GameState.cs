@@ -942,16 +942,18 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                     this.mGraphics.GraphicsDevice.Viewport.Height / 2));
             }
             // The blur targets are rebuilt at a third of player one's viewport, so 640x360 becomes
-            // 213x120. They replace the half-window targets made in SetDevices.
+            // 213x120. They replace the half-window targets made in SetDevices. A multisample
+            // count of 0 asks for none: MonoGame builds a multisampled buffer for a count of 1
+            // but never resolves it into the target's texture.
             this.renderTarget1 = new RenderTarget2D(this.mGraphics.GraphicsDevice,
                 this.GetPlayer(PlayerIndex.One).GetViewport().Width / 3,
                 this.GetPlayer(PlayerIndex.One).GetViewport().Height / 3,
-                true, SurfaceFormat.Vector4, DepthFormat.Depth24Stencil8, 1, RenderTargetUsage.PreserveContents);
+                true, SurfaceFormat.Vector4, DepthFormat.Depth24Stencil8, 0, RenderTargetUsage.PreserveContents);
 
             this.renderTarget2 = new RenderTarget2D(this.mGraphics.GraphicsDevice,
                 this.GetPlayer(PlayerIndex.One).GetViewport().Width / 3,
                 this.GetPlayer(PlayerIndex.One).GetViewport().Height / 3,
-                true, SurfaceFormat.Vector4, DepthFormat.Depth24Stencil8, 1, RenderTargetUsage.PreserveContents);
+                true, SurfaceFormat.Vector4, DepthFormat.Depth24Stencil8, 0, RenderTargetUsage.PreserveContents);
         }
 
         public void SetDevices(GraphicsDeviceManager graphicsDeviceManager, ContentManager contentManger)
@@ -1004,12 +1006,12 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             this.mGlowBlendState.ColorDestinationBlend = Blend.One;
 
             // PreserveContents keeps this target's pixels when another target is bound and this
-            // one is bound again later.
+            // one is bound again later. The multisample count is 0, as in SetupViewports.
             this.sceneRenderTarget = new RenderTarget2D(mGraphics.GraphicsDevice,
                 mGraphics.PreferredBackBufferWidth,
                 mGraphics.PreferredBackBufferHeight,
                 true, this.mGraphics.GraphicsDevice.DisplayMode.Format,
-                mGraphics.PreferredDepthStencilFormat, 1,
+                mGraphics.PreferredDepthStencilFormat, 0,
                 RenderTargetUsage.PreserveContents);
 
             this.renderTarget1 = new RenderTarget2D(mGraphics.GraphicsDevice,
@@ -1028,7 +1030,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 mGraphics.PreferredBackBufferWidth,
                 mGraphics.PreferredBackBufferHeight,
                 true, this.mGraphics.GraphicsDevice.DisplayMode.Format,
-                mGraphics.PreferredDepthStencilFormat, 1,
+                mGraphics.PreferredDepthStencilFormat, 0,
                 RenderTargetUsage.PreserveContents);
         }
 
@@ -1091,7 +1093,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                         this.mLocalPlayers[I].mShip.SetPosition(spawnPoints[randomNumber].mSpawnPosition);
                         // A new spawn faces the point (0, 800, 0) with world Y as up, gets an
                         // invincible timer of 100 and health 3.
-                        this.mLocalPlayers[I].mShip.SetOrientation(Matrix.CreateLookAt(spawnPoints[randomNumber].mSpawnPosition, new Vector3(0.0f, 800.0f, 0.0f), new Vector3(0.0f, 1.0f, 0.0f)));
+                        this.mLocalPlayers[I].mShip.SetOrientation(Matrix.CreateWorld(Vector3.Zero, new Vector3(0.0f, 800.0f, 0.0f) - spawnPoints[randomNumber].mSpawnPosition, new Vector3(0.0f, 1.0f, 0.0f)));
                         this.mLocalPlayers[I].SetInvincibleTimer(100);
                         this.mLocalPlayers[I].mShip.SetHealth(3);
                         usedSpawnPoints.Add(randomNumber);
@@ -1112,7 +1114,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                             }
                         }
                         this.mLocalPlayers[I].mShip.SetPosition(spawnPoints[randomNumber].mSpawnPosition);
-                        this.mLocalPlayers[I].mShip.SetOrientation(Matrix.CreateLookAt(spawnPoints[randomNumber].mSpawnPosition, new Vector3(0.0f, 800.0f, 0.0f), new Vector3(0.0f, 1.0f, 0.0f)));
+                        this.mLocalPlayers[I].mShip.SetOrientation(Matrix.CreateWorld(Vector3.Zero, new Vector3(0.0f, 800.0f, 0.0f) - spawnPoints[randomNumber].mSpawnPosition, new Vector3(0.0f, 1.0f, 0.0f)));
                         this.mLocalPlayers[I].SetInvincibleTimer(100);
                         this.mLocalPlayers[I].mShip.SetHealth(3);
                         usedSpawnPoints.Add(randomNumber);

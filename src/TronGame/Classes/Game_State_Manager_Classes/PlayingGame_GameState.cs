@@ -427,13 +427,15 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             // during the glow pass, so the glow city is drawn with whatever viewport is current.
             mGlowUpdate = 0;
 
-            mGraphics.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, Color.Black, 10.0f, 0);
+            // Depth is cleared to 1.0, the far plane. MonoGame's desktop OpenGL passes any other
+            // clear depth to the driver wrongly, which leaves every later depth test failing.
+            mGraphics.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, Color.Black, 1.0f, 0);
 
             mGraphics.GraphicsDevice.SetRenderTarget(sceneRenderTarget);
-            mGraphics.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, Color.Black, 10.0f, 0);
+            mGraphics.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, Color.Black, 1.0f, 0);
 
             mGraphics.GraphicsDevice.SetRenderTarget(glowRenderTarget);
-            mGraphics.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, Color.Black, 10.0f, 0);
+            mGraphics.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, Color.Black, 1.0f, 0);
 
             // Run through each player and draw his/her viewport.
             for (int _playerNumber = 0; _playerNumber < NUMBER_OF_LOCAL_PLAYERS_IN_GAME; ++_playerNumber)
@@ -450,7 +452,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                     mGraphics.GraphicsDevice.SetRenderTarget(renderTarget1);
                     // renderTarget1 is cleared per player so one player's glow cannot bleed into
                     // the next player's blur.
-                    mGraphics.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, Color.Black, 10.0f, 0);
+                    mGraphics.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, Color.Black, 1.0f, 0);
                     DrawPlayerViewport(mLocalPlayers[_playerNumber].GetPlayerIndex(), EffectTechniques.Glow);
                     DrawPlayerViewportCity(mLocalPlayers[_playerNumber].GetPlayerIndex(), EffectTechniques.Glow);
 

@@ -39,7 +39,6 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         public override void Draw(bool IsRunningSlowly)
         {
             mGraphics.GraphicsDevice.Viewport = mFullWindowViewport;
-            mGraphics.GraphicsDevice.Clear(Color.Black);
 
             mSpriteBatch.Begin();
 
