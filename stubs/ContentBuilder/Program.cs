@@ -212,13 +212,13 @@ static class Program
         {
             w.Write(relative);
             w.Write7BitEncodedInt(2);
-            w.Write(300);               // duration in ms
+            w.Write(1000);              // duration in ms
         });
     }
 
     static void WriteSilentOgg(string ogg)
     {
-        const int rate = 44100, samples = rate * 3 / 10;
+        const int rate = 44100, samples = rate;     // one second
         string wav = ogg + ".tmp.wav";
         Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(ogg)));
         using (var w = new BinaryWriter(File.Create(wav)))

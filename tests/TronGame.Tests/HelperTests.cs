@@ -21,7 +21,7 @@ namespace TronGame.Tests
         }
 
         /// <summary>
-        /// Waits for the placeholder song, a fraction of a second long, to play to its end.
+        /// Waits for the placeholder song, a second long, to play to its end.
         /// </summary>
         private static void WaitForTheSongToEnd()
         {
