@@ -33,6 +33,27 @@ namespace TronGame.Tests
         }
 
         [Fact]
+        public void ChoosingBlackGuardInTheMenuGivesABlackGuardJet()
+        {
+            mFixture.Run(game =>
+            {
+                game.Restart();
+                Player one = ((Basic_GameState)game.mCurrentGameState).GetPlayer(PlayerIndex.One);
+                TestGame.Hold(Keys.Space);
+                game.FramesUntil(() => one.GetState() == PlayerStates.MainMenu_Choosing);
+                // The A key pushes the stick left, on to the next jet after Virus.
+                TestGame.Hold(Keys.A);
+                game.FramesUntil(() => one.GetShipType() == ShipType.BlackGuard);
+                TestGame.Hold(Keys.Space);
+                game.FramesUntil(() => one.GetState() == PlayerStates.MainMenu_Ready);
+
+                PlayingGame_GameState match = game.PressStart();
+                Assert.IsType<BlackGuardShip>(match.GetPlayer(PlayerIndex.One).mShip);
+                Assert.Equal(ShipType.BlackGuard, match.GetPlayer(PlayerIndex.One).GetShipType());
+            });
+        }
+
+        [Fact]
         public void MeetingARibbonKillsTheJetAndScoresForItsOwnerUnlessItIsTheJetsOwn()
         {
             mFixture.Run(game =>
