@@ -152,7 +152,8 @@ static class Program
     static void WriteTexture(string path, string name)
     {
         bool fullWindow = name == "GUI/Title" || name == "GUI/Controls";
-        int width = fullWindow ? 1280 : 64, height = fullWindow ? 720 : 64;
+        bool scoreShell = name == "GUI/Ingame UI/uiTimerScore";       // wide enough for the score and timer laid over it
+        int width = fullWindow ? 1280 : scoreShell ? 256 : 64, height = fullWindow ? 720 : scoreShell ? 128 : 64;
         byte[] rgba =
             name == "GUI/Ingame UI/uiHealth" ? new byte[] { 0, 0, 0, 0 } :      // HUD frame over the 3D view
             name.Contains("glow", StringComparison.OrdinalIgnoreCase) ? new byte[] { 0, 0, 0, 255 } :
