@@ -9,8 +9,8 @@ using Microsoft.Xna.Framework.Media;
 namespace Particle3DSample
 {
     /// <summary>
-    /// A one-shot burst at a fixed point. Update returns true once mAge reaches projectileLifespan,
-    /// which tells the caller to drop it.
+    /// A one-shot burst at a fixed point. The first Update emits it; from then on Update emits
+    /// nothing and returns true.
     /// </summary>
     class Derezz
     {
@@ -57,7 +57,7 @@ namespace Particle3DSample
             // Age is added before the check, so the update that crosses the lifespan emits
             // nothing.
             mAge += ellaspedSec;
-            // Counts are per call, not per second: each Update emits 20 + 20 + 100 = 140 particles
+            // Counts are per burst, not per second: the burst emits 20 + 20 + 100 = 140 particles
             // across the three systems, fewer when a system is null.
             if (mAge < projectileLifespan)
             {
@@ -79,6 +79,9 @@ namespace Particle3DSample
                     for (int i = 0; i < numBitParticles; i++)
                         mBitParticles.AddParticle(mPosition, mVelocity);
                 }
+
+                // The burst is spent, so later calls emit nothing.
+                mAge = projectileLifespan;
             }
             else
             {

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using TronGame.Classes.Player_Classes;
 using TronGame.Classes.Player_Classes.Ship_Componets;
 using Xunit;
@@ -76,6 +78,45 @@ namespace TronGame.Tests
             Assert.InRange(segments[0].mListOfVertices.Count, 32768 - 4, 32768);
             Assert.True(segments[0].mListOfTriangles.Max(t => MathHelper.Max(t.X, MathHelper.Max(t.Y, t.Z))) < 32768);
             Assert.Equal(4, segments[1].mListOfVertices.Count);
+        }
+
+        [Fact]
+        public void AStripLaidFromThePlayerJoinsItsFirstRingToNothing()
+        {
+            Player player = PlayingTronPlayer(0);
+            RibbonSegment segment = new RibbonSegment(PlayerIndex.One);
+
+            segment.AddNewRibbonSegment(player);
+            Assert.Empty(segment.mListOfTriangles);
+
+            segment.AddNewRibbonSegment(player);
+            Assert.Equal(8, segment.mListOfTriangles.Count);
+            Assert.True(segment.mListOfTriangles.All(t => MathHelper.Min(t.X, MathHelper.Min(t.Y, t.Z)) >= 0));
+        }
+
+        [Fact]
+        public void AFaceButtonHeldShortOfTheLimitTapsOnEveryRelease()
+        {
+            FieldInfo previousState = typeof(InputHandler).GetField("mPreviousGamepadState", BindingFlags.NonPublic | BindingFlags.Instance);
+            GamePadState up = default(GamePadState);
+            GamePadState down = new GamePadState(Vector2.Zero, Vector2.Zero, 0.0f, 0.0f, Buttons.A);
+            InputHandler input = new InputHandler(PlayerIndex.Two);
+
+            // Two presses of 200 updates each: together they pass the 300-update hold limit.
+            for (int press = 0; press < 2; press++)
+            {
+                GamePadState previous = up;
+                for (int update = 0; update < 200; update++)
+                {
+                    previousState.SetValue(input, previous);
+                    input.ButtonHandler(down);
+                    Assert.False(input.GetAHeld());
+                    previous = down;
+                }
+                previousState.SetValue(input, down);
+                input.ButtonHandler(up);
+                Assert.True(input.GetATap());
+            }
         }
 
         [Fact]

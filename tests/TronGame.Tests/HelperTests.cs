@@ -97,6 +97,26 @@ namespace TronGame.Tests
         }
 
         [Fact]
+        public void ADerezzThrowsItsBurstOnceHoweverOftenItIsUpdated()
+        {
+            mFixture.Run(game =>
+            {
+                ExplosionVirusParticleSystem cubes = new ExplosionVirusParticleSystem(game, game.Content);
+                game.Components.Add(cubes);
+                Derezz derezz = new Derezz(null, null, cubes, Vector3.Zero);
+
+                // Each update of a match hands it 15 ms.
+                derezz.Update(TimeSpan.FromMilliseconds(15));
+                Assert.Equal(100, cubes.mParticleCount);
+                // Its cubes live at most 16 seconds.
+                cubes.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(20)));
+                Assert.True(derezz.Update(TimeSpan.FromMilliseconds(15)));
+                Assert.Equal(0, cubes.mParticleCount);
+                game.Components.Remove(cubes);
+            });
+        }
+
+        [Fact]
         public void AQuadIsCentredOnItsOriginAndFacesAlongItsNormal()
         {
             Vector3 origin = new Vector3(10.0f, 20.0f, 30.0f);

@@ -1,5 +1,8 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Particle3DSample;
 using TronGame.Classes.Game_State_Manager_Classes;
@@ -135,6 +138,79 @@ namespace TronGame.Tests
         }
 
         [Fact]
+        public void FlyingIntoABuildingKillsButFlyingPastItDoesNot()
+        {
+            mFixture.Run(game =>
+            {
+                PlayingGame_GameState match = game.StartMatch();
+                Player one = match.GetPlayer(PlayerIndex.One);
+                one.SetInvincibleTimer(-1);
+
+                // The placeholder building's west wall stands at x 225. Flying along it, the jet's
+                // body (6 wide) keeps a gap of one unit, inside its collision sphere.
+                one.mShip.SetOrientation(Matrix.Identity);
+                one.mShip.SetPosition(new Vector3(221.0f, 150.0f, -250.0f));
+                one.mShip.SetVelocity(Vector3.Zero);
+                match.Update(1.0f);
+                match.Update(1.0f);
+                Assert.Equal(PlayerStates.PlayingGame_Alive, one.GetState());
+
+                // Two units nearer, the body passes through the wall.
+                one.mShip.SetPosition(new Vector3(223.0f, 150.0f, -250.0f));
+                one.mShip.SetVelocity(Vector3.Zero);
+                match.Update(1.0f);
+                match.Update(1.0f);
+                Assert.Equal(PlayerStates.PlayingGame_Dead, one.GetState());
+            });
+        }
+
+        [Fact]
+        public void TheHealthBarShrinksWithHealthAndStaysInsideTheView()
+        {
+            mFixture.Run(game =>
+            {
+                PlayingGame_GameState match = game.StartMatch();
+                Player one = match.GetPlayer(PlayerIndex.One);
+                // Looking level over the arena, the bottom-right of the view is empty sky. The
+                // bar is the flat grey placeholder, from x 838 and y 684 down.
+                TestGame.Place(one, new Vector3(0.0f, 800.0f, 0.0f));
+                one.mShip.SetOrientation(Matrix.Identity);
+                one.mShip.ResetHealth();
+                Func<Color, bool> bar = pixel => pixel == new Color(128, 128, 128);
+
+                game.RunOneFrame();
+                Assert.Equal(800, game.CountPixels(new Rectangle(1150, 690, 80, 10), bar));
+                Assert.Equal(0, game.CountPixels(new Rectangle(1240, 690, 40, 10), bar));
+
+                one.mShip.SetHealth(1);
+                game.RunOneFrame();
+                Assert.Equal(0, game.CountPixels(new Rectangle(980, 690, 250, 10), bar));
+            });
+        }
+
+        [Fact]
+        public void ARunOfMeshesOfOneMaterialKeepsItsGlowTexture()
+        {
+            mFixture.Run(game =>
+            {
+                PlayingGame_GameState match = game.StartMatch();
+                MethodInfo setUpCityShaderMode = typeof(PlayingGame_GameState).GetMethod("SetUpCityShaderMode", BindingFlags.NonPublic | BindingFlags.Instance);
+                EffectParameter glow = game.Content.Load<Effect>("Custom Effects\\CityEffect").Parameters["GlowTexture"];
+
+                // Mesh names carry a number after their material's name.
+                foreach (string mesh in new[] { "cityBaseGrid", "buildingA01", "buildingA02" })
+                {
+                    setUpCityShaderMode.Invoke(match, new object[] { mesh });
+                }
+                Assert.Same(game.Content.Load<Texture2D>("Models\\Enviroment\\Textures\\buildingA_glow"), glow.GetValueTexture2D());
+
+                // A mesh with no glow map of its own glows with the default texture.
+                setUpCityShaderMode.Invoke(match, new object[] { "skyDome" });
+                Assert.Same(game.Content.Load<Texture2D>("Models\\Enviroment\\Textures\\default_glow"), glow.GetValueTexture2D());
+            });
+        }
+
+        [Fact]
         public void TheMatchEndsWhenItsFourMinutesAreUp()
         {
             mFixture.Run(game =>
@@ -159,13 +235,13 @@ namespace TronGame.Tests
         }
 
         [Fact]
-        public void TheMatchEndsWhenAScorePassesTen()
+        public void TheMatchEndsWhenAScoreReachesTen()
         {
             mFixture.Run(game =>
             {
                 PlayingGame_GameState match = game.StartMatch();
                 Player one = match.GetPlayer(PlayerIndex.One);
-                for (int kill = 0; kill < 10; kill++)
+                for (int kill = 0; kill < 9; kill++)
                 {
                     one.IncreaseScore();
                 }
@@ -184,7 +260,7 @@ namespace TronGame.Tests
             mFixture.Run(game =>
             {
                 PlayingGame_GameState match = game.StartMatch();
-                for (int kill = 0; kill < 11; kill++)
+                for (int kill = 0; kill < 10; kill++)
                 {
                     match.GetPlayer(PlayerIndex.One).IncreaseScore();
                 }

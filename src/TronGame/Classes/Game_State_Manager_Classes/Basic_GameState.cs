@@ -695,7 +695,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             {
                 this.mGraphics.GraphicsDevice.SetVertexBuffer(part.VertexBuffer);
                 this.mGraphics.GraphicsDevice.Indices = part.IndexBuffer;
-                this.mGraphics.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, part.NumVertices,
+                this.mGraphics.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, part.VertexOffset, 0, part.NumVertices,
                     part.StartIndex, part.PrimitiveCount);
             }
 
@@ -942,9 +942,11 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                     this.mGraphics.GraphicsDevice.Viewport.Height / 2));
             }
             // The blur targets are rebuilt at a third of player one's viewport, so 640x360 becomes
-            // 213x120. They replace the half-window targets made in SetDevices. A multisample
+            // 213x120. They replace, and release, the targets made before. A multisample
             // count of 0 asks for none: MonoGame builds a multisampled buffer for a count of 1
             // but never resolves it into the target's texture.
+            this.renderTarget1.Dispose();
+            this.renderTarget2.Dispose();
             this.renderTarget1 = new RenderTarget2D(this.mGraphics.GraphicsDevice,
                 this.GetPlayer(PlayerIndex.One).GetViewport().Width / 3,
                 this.GetPlayer(PlayerIndex.One).GetViewport().Height / 3,
@@ -1044,13 +1046,16 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             // This shares the other state's game, content manager, player list, models, effects
             // and collision manager by reference, so changes to players are seen by both states.
             // SetDevices runs first because it builds a SpriteBatch and render targets; the shared
-            // SpriteBatch then replaces the new one.
+            // SpriteBatch and effects then replace the new ones, which are released.
             this.mGame = gameStateRef.mGame;
             this.SetDevices(gameStateRef.mGraphics, gameStateRef.mContentManager);
+            this.mSpriteBatch.Dispose();
             this.mSpriteBatch = gameStateRef.mSpriteBatch;
             this.mContentManager = gameStateRef.mContentManager;
             this.SetLocalPlayers(gameStateRef.mLocalPlayers);
             this.SetUpModels(gameStateRef);
+            this.mBasicEffect.Dispose();
+            this.mRibbonEffect.Dispose();
             this.SetUpEffects(gameStateRef);
 
             this.mCollisionManager = gameStateRef.mCollisionManager;

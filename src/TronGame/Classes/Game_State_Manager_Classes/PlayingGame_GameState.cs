@@ -253,7 +253,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             }
 
             // Check if the round has ended.
-            if ((mCurrentMatchTime >= mMatchTimeLimit.Ticks) || (GetHighestScore() > mScoreLimit))
+            if ((mCurrentMatchTime >= mMatchTimeLimit.Ticks) || (GetHighestScore() >= mScoreLimit))
             {
                 Results_GameState pauseGameState = new Results_GameState();
                 pauseGameState.SetUpGameState(this);
@@ -327,7 +327,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                                 playerReference.SetState(PlayerStates.PlayingGame_Dead);
                                 playerReference.mShip.EndRibbon();
                                 playerReference.ResetRespawnTimer();
-                                lightJetIdleInstance[j].Stop();
+                                lightJetIdleInstance[(int)playerReference.GetPlayerIndex()].Stop();
                                 lightJetExplode.Play();
 
                                 CreateDerezzExplosion(playerReference);
@@ -575,9 +575,10 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                     //Draw the HUD
                     // Health Bar
                     float healthPercentage = (float)(playerReference.mShip.GetHealth()) / (float)(playerReference.mShip.GetMaxHealth());
-                    // Bar width is 10/scalar plus health fraction * viewport width * 1.5. At a
-                    // width of 640, half health and scalar 1, that is 10 + 480 = 490 pixels.
-                    mSpriteBatch.Draw(bullet_ColorTexture[(int)(playerReference.GetShipType())], new Rectangle((int)(viewportWidth * 0.655f), (int)(viewportHeight * 0.95f), (int)(10.0f / scalarAmount + healthPercentage * viewportWidth * 1.5), (int)(20.0f / scalarAmount)), Color.White);
+                    // Bar width is 10/scalar plus health fraction * viewport width * 0.3, so a full
+                    // bar ends near 0.955 of the width. At a width of 640, half health and scalar
+                    // 1, that is 10 + 96 = 106 pixels.
+                    mSpriteBatch.Draw(bullet_ColorTexture[(int)(playerReference.GetShipType())], new Rectangle((int)(viewportWidth * 0.655f), (int)(viewportHeight * 0.95f), (int)(10.0f / scalarAmount + healthPercentage * viewportWidth * 0.3), (int)(20.0f / scalarAmount)), Color.White);
 
                     // Health Shell.
                     mSpriteBatch.Draw(mHealthShellTexture, new Rectangle(0, 0, (int)viewportWidth, (int)viewportHeight), Color.White);
@@ -795,7 +796,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                     if (myEffectTechnique == EffectTechniques.Glow)
                     {
                         // -1 matches none of the special cases below, so in the glow pass every
-                        // mesh goes through the custom effect's Glow technique.
+                        // mesh with a glow map goes through the custom effect's Glow technique.
                         ShaderMode = -1;
                         mCityEffect.CurrentTechnique = mCityEffect.Techniques["Glow"];
                     }
@@ -806,7 +807,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                     // set the vertex and pixel shaders of each mesh part to the shaders declared above.
                     foreach (ModelMeshPart part in mesh.MeshParts)
                     {
-                        if ((myEffectTechnique == EffectTechniques.Glow && (mHasGlowMap = true)) || myEffectTechnique == EffectTechniques.Color)
+                        if ((myEffectTechnique == EffectTechniques.Glow && (mHasGlowMap == true)) || myEffectTechnique == EffectTechniques.Color)
                         {
                             //Draw the basic models separately
                             if (ShaderMode == 0 || ShaderMode == 6)
@@ -876,9 +877,10 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
         /// <summary>
         /// Maps a mesh name to a shader mode and sets the effect technique and textures for it.
-        /// Ambient color and the default glow texture are reset on every call. Material textures
-        /// are bound only when the name differs from the previous call, so runs of meshes with the
-        /// same name reuse what is already bound.
+        /// Ambient color is reset on every call, and the default glow texture is bound for every
+        /// mesh without a glow map of its own. Material textures are bound only when the name
+        /// differs from the previous call, so runs of meshes with the same name reuse what is
+        /// already bound.
         /// </summary>
         protected int SetUpCityShaderMode(string modelMeshName)
         {
@@ -889,18 +891,17 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             pillarBeam = false;
 
             mCityEffect.Parameters["AmbientColor"].SetValue(new Vector3(0, 0, 0));
-            mCityEffect.Parameters["GlowTexture"].SetValue(defaultGlowTexture);
 
             // Modes: 4 sky dome, 3 sea, 5 full material with specular, 1 glow/emissive/normal, 2
             // glow/emissive/specular, 7 color and normal only, 6 light beam, 0 anything else.
             if (strcmpLength("skyDome", modelMeshName))
             {
                 ShaderMode = 4;
+                mCityEffect.Parameters["AmbientColor"].SetValue(new Vector3(0.2f, 0.2f, 0.2f));
 
                 if (!(strcmpLength("skyDome", previousModelMeshName)))
                 {
                     mCityEffect.CurrentTechnique = mCityEffect.Techniques["Color"];
-                    mCityEffect.Parameters["AmbientColor"].SetValue(new Vector3(0.2f, 0.2f, 0.2f));
                     mCityEffect.Parameters["ColorTexture"].SetValue(skyDomeColorTexture);
                 }
             }
@@ -997,7 +998,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             {
                 ShaderMode = 1;
                 mHasGlowMap = true;
-                mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveNormalSpecular"];
+                mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveNormal"];
 
                 if (!(strcmpLength("bridgeEnd", previousModelMeshName)))
                 {
@@ -1201,6 +1202,11 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             {
                 ShaderMode = 0;
             }
+
+            // A mesh with a glow map keeps the one its material bound, also when the binding above
+            // was skipped for a run of the same material.
+            if (!mHasGlowMap && !pillarBeam)
+                mCityEffect.Parameters["GlowTexture"].SetValue(defaultGlowTexture);
 
             // Stored so that the next call can skip rebinding textures for a mesh with the same
             // name. The initial value matches no mesh name, so the first mesh always binds.

@@ -46,11 +46,9 @@ namespace TronGame.Classes.Helper_Classes
                         int j2 = (int)ribbonSegment.mListOfTriangles[i].Y;
                         int j3 = (int)ribbonSegment.mListOfTriangles[i].Z;
 
-                        // Index 0 fails this test, so any triangle using the first vertex is never
-                        // checked.
-                        if ((j1 > 0 && j1 < ribbonSegment.mListOfVertices.Count)
-                        && (j2 > 0 && j2 < ribbonSegment.mListOfVertices.Count)
-                        && (j3 > 0 && j3 < ribbonSegment.mListOfVertices.Count))
+                        if ((j1 >= 0 && j1 < ribbonSegment.mListOfVertices.Count)
+                        && (j2 >= 0 && j2 < ribbonSegment.mListOfVertices.Count)
+                        && (j3 >= 0 && j3 < ribbonSegment.mListOfVertices.Count))
                         {
                             Vector3 v1 = ribbonSegment.mListOfVertices[j1].Position;
                             Vector3 v2 = ribbonSegment.mListOfVertices[j2].Position;
@@ -96,9 +94,9 @@ namespace TronGame.Classes.Helper_Classes
                         int j2 = (int)ribbonSegment.mListOfTriangles[i].Y;
                         int j3 = (int)ribbonSegment.mListOfTriangles[i].Z;
 
-                        if ((j1 > 0 && j1 < ribbonSegment.mListOfVertices.Count)
-                        && (j2 > 0 && j2 < ribbonSegment.mListOfVertices.Count)
-                        && (j3 > 0 && j3 < ribbonSegment.mListOfVertices.Count))
+                        if ((j1 >= 0 && j1 < ribbonSegment.mListOfVertices.Count)
+                        && (j2 >= 0 && j2 < ribbonSegment.mListOfVertices.Count)
+                        && (j3 >= 0 && j3 < ribbonSegment.mListOfVertices.Count))
                         {
                             Vector3 v1 = ribbonSegment.mListOfVertices[j1].Position;
                             Vector3 v2 = ribbonSegment.mListOfVertices[j2].Position;
@@ -212,14 +210,15 @@ namespace TronGame.Classes.Helper_Classes
                             // is twice the triangle's area.
                             triangleNormal = Vector3.Cross(a, b);
                             
+                            // The ship's vertices are placed in the world as the jet is drawn.
+                            Matrix shipWorld = Matrix.CreateScale(.05f) * Matrix.CreateFromYawPitchRoll(MathHelper.ToRadians(180), 0f, 0f) * playerShipMatrix * Matrix.CreateTranslation(playerReference.GetPosition());
+
                             //test all ship triangles against the environment triangle, to see if collsion has occured
                             for (int j = 0; j < trianglesShip.Count; j++)
                             {
-                                // trianglesShip holds ship vertex indices, but here they index the
-                                // arena vertex list.
-                                Vector3 c1 = environmentVertices[(int)trianglesShip[j].X];//where triangle list in world starts x
-                                Vector3 c2 = environmentVertices[(int)trianglesShip[j].Y];//where triangle list in world starts y
-                                Vector3 c3 = environmentVertices[(int)trianglesShip[j].Z];//where triangle list in world starts z
+                                Vector3 c1 = Vector3.Transform(verticesShip[(int)trianglesShip[j].X], shipWorld);//where triangle list in world starts x
+                                Vector3 c2 = Vector3.Transform(verticesShip[(int)trianglesShip[j].Y], shipWorld);//where triangle list in world starts y
+                                Vector3 c3 = Vector3.Transform(verticesShip[(int)trianglesShip[j].Z], shipWorld);//where triangle list in world starts z
 
                                 // True only when one edge of the first triangle passes inside the
                                 // second; see IntersectTriangleTriangle.
@@ -300,9 +299,7 @@ namespace TronGame.Classes.Helper_Classes
 
                 //bounding sphere for mesh (original size will be enlarged)
                 BoundingSphere environmentSphere = mesh.BoundingSphere;
-                environmentSphere.Center = meshTransforms.Translation;
-                // Only the radius is scaled; the centre is replaced by the mesh's transformed
-                // origin rather than its transformed sphere centre.
+                environmentSphere.Center = Vector3.Transform(environmentSphere.Center, meshTransforms);
                 environmentSphere.Radius = environmentSphere.Radius * 8;
 
 
@@ -410,17 +407,19 @@ namespace TronGame.Classes.Helper_Classes
         }
 
         /// <summary>
-        /// Tests only whether each edge line of abc passes through xyz with the winding sign the
-        /// test expects. The whole lines are used, not just the segments, so a hit can also be
-        /// reported beyond an edge's ends.
+        /// Tests only whether each edge of abc passes through xyz with the winding sign the test
+        /// expects. An edge counts only where its ends lie on opposite sides of xyz's plane, so
+        /// the line beyond the edge's ends reports no hit.
         /// </summary>
         public bool IntersectTriangleTriangle(Vector3 a, Vector3 b, Vector3 c, Vector3 x, Vector3 y, Vector3 z)
         {
 
             float u = 0.0f, v = 0.0f, w = 0.0f;
-            if (IntersectLineTriangle(b, a, x, y, z, ref u, ref v, ref w)) { return true; }
-            if (IntersectLineTriangle(c, b, x, y, z, ref u, ref v, ref w)) { return true; }
-            if (IntersectLineTriangle(a, c, x, y, z, ref u, ref v, ref w)) { return true; }
+            Vector3 n = Vector3.Cross(y - x, z - x);
+            float da = Vector3.Dot(a - x, n), db = Vector3.Dot(b - x, n), dc = Vector3.Dot(c - x, n);
+            if (da * db <= 0.0f && IntersectLineTriangle(b, a, x, y, z, ref u, ref v, ref w)) { return true; }
+            if (db * dc <= 0.0f && IntersectLineTriangle(c, b, x, y, z, ref u, ref v, ref w)) { return true; }
+            if (dc * da <= 0.0f && IntersectLineTriangle(a, c, x, y, z, ref u, ref v, ref w)) { return true; }
             return false;
         }
 

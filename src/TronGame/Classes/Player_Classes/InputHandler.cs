@@ -14,7 +14,7 @@ namespace TronGame.Classes.Player_Classes
     {
         /// <summary>
         /// Per-button state. mTap and mHeld last for one Update only. mTimer counts the Updates
-        /// during which the button stayed pressed.
+        /// during which the button stayed pressed, from the start of the current press.
         /// </summary>
         private struct FaceButton
         {
@@ -89,8 +89,6 @@ namespace TronGame.Classes.Player_Classes
                 // button was already down last frame.
                 if (mPreviousGamepadState.Buttons.A == ButtonState.Pressed)
                 {
-                    // mTimer is cleared only by ResetController, so its count carries over between
-                    // separate presses.
                     if (mFaceButtons[(int)FaceButtons.A].mTimer < mHeldTimerLimit)
                         mFaceButtons[(int)FaceButtons.A].mTimer++;
 
@@ -104,9 +102,11 @@ namespace TronGame.Classes.Player_Classes
                 if (mPreviousGamepadState.Buttons.A == ButtonState.Pressed)
                 {
                     // A tap fires on the release edge, and only if the counted hold stayed under
-                    // the limit; a hold that reached the limit releases with no tap.
+                    // the limit; a hold that reached the limit releases with no tap. The count
+                    // then starts again for the next press.
                     if (mFaceButtons[(int)FaceButtons.A].mTimer < mHeldTimerLimit)
                         mFaceButtons[(int)FaceButtons.A].mTap = true;
+                    mFaceButtons[(int)FaceButtons.A].mTimer = 0;
                 }
             }
 
@@ -129,6 +129,7 @@ namespace TronGame.Classes.Player_Classes
                 {
                     if (mFaceButtons[(int)FaceButtons.B].mTimer < mHeldTimerLimit)
                         mFaceButtons[(int)FaceButtons.B].mTap = true;
+                    mFaceButtons[(int)FaceButtons.B].mTimer = 0;
                 }
             }
 
@@ -151,6 +152,7 @@ namespace TronGame.Classes.Player_Classes
                 {
                     if (mFaceButtons[(int)FaceButtons.X].mTimer < mHeldTimerLimit)
                         mFaceButtons[(int)FaceButtons.X].mTap = true;
+                    mFaceButtons[(int)FaceButtons.X].mTimer = 0;
                 }
             }
 
@@ -173,6 +175,7 @@ namespace TronGame.Classes.Player_Classes
                 {
                     if (mFaceButtons[(int)FaceButtons.Y].mTimer < mHeldTimerLimit)
                         mFaceButtons[(int)FaceButtons.Y].mTap = true;
+                    mFaceButtons[(int)FaceButtons.Y].mTimer = 0;
                 }
             }
 
@@ -231,7 +234,7 @@ namespace TronGame.Classes.Player_Classes
         }
 
         /// <summary>
-        /// Also run by the constructor. This is the only place face-button timers return to zero.
+        /// Also run by the constructor. Face-button timers also return to zero on each release.
         /// </summary>
         public void ResetController()
         {

@@ -117,7 +117,7 @@ namespace TronGame.Classes.Player_Classes
             int BLIndex = baseIndex + 3;
 
             // The previous ring is the last four vertices. With no earlier ring these indices are
-            // negative, and this overload still adds the triangles.
+            // negative, so the triangles are added only once two rings exist.
             int prevTRIndex = baseIndex - 4;
             int prevBRIndex = prevTRIndex + 1;
             int prevTLIndex = prevTRIndex + 2;
@@ -139,14 +139,17 @@ namespace TronGame.Classes.Player_Classes
             mListOfVertices.Add(TL);
             mListOfVertices.Add(BL);
 
-            mListOfTriangles.Add(aFirstTriangle);
-            mListOfTriangles.Add(aSecondTriangle);
-            mListOfTriangles.Add(bFirstTriangle);
-            mListOfTriangles.Add(bSecondTriangle);
-            mListOfTriangles.Add(cFistTriangle);
-            mListOfTriangles.Add(cSecondTriangle);
-            mListOfTriangles.Add(dFistTriangle);
-            mListOfTriangles.Add(dSecondTriangle);
+            if (mListOfVertices.Count >= 8)
+            {
+                mListOfTriangles.Add(aFirstTriangle);
+                mListOfTriangles.Add(aSecondTriangle);
+                mListOfTriangles.Add(bFirstTriangle);
+                mListOfTriangles.Add(bSecondTriangle);
+                mListOfTriangles.Add(cFistTriangle);
+                mListOfTriangles.Add(cSecondTriangle);
+                mListOfTriangles.Add(dFistTriangle);
+                mListOfTriangles.Add(dSecondTriangle);
+            }
 
             CreateBoundingSphere();
         }

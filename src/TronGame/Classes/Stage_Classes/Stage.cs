@@ -71,16 +71,16 @@ namespace TronGame.Classes.Stage_Classes
 
 
            SpawnPoint spawnOnep9 = new SpawnPoint();
-           spawnOnep5.mSpawnPosition = new Vector3(-700.0f, 800.0f, -700.0f);
+           spawnOnep9.mSpawnPosition = new Vector3(-700.0f, 800.0f, -700.0f);
 
            SpawnPoint spawnOnep10 = new SpawnPoint();
-           spawnOnep6.mSpawnPosition = new Vector3(-700.0f, 800.0f, 700.0f);
+           spawnOnep10.mSpawnPosition = new Vector3(-700.0f, 800.0f, 700.0f);
 
            SpawnPoint spawnOnep11 = new SpawnPoint();
-           spawnOnep7.mSpawnPosition = new Vector3(700.0f, 800.0f, -700.0f);
+           spawnOnep11.mSpawnPosition = new Vector3(700.0f, 800.0f, -700.0f);
 
            SpawnPoint spawnOnep12 = new SpawnPoint();
-           spawnOnep8.mSpawnPosition = new Vector3(700.0f, 800.0f, 700.0f);
+           spawnOnep12.mSpawnPosition = new Vector3(700.0f, 800.0f, 700.0f);
 
            // Insertion order here is the index order that GetSpawnPoints callers see.
            mSpawnPoints.Add(spawnOnep1);
@@ -91,6 +91,10 @@ namespace TronGame.Classes.Stage_Classes
            mSpawnPoints.Add(spawnOnep6);
            mSpawnPoints.Add(spawnOnep7);
            mSpawnPoints.Add(spawnOnep8);
+           mSpawnPoints.Add(spawnOnep9);
+           mSpawnPoints.Add(spawnOnep10);
+           mSpawnPoints.Add(spawnOnep11);
+           mSpawnPoints.Add(spawnOnep12);
 
 
 
