@@ -132,6 +132,9 @@ namespace TronGame.Classes.Helper_Classes
             triangleNormal = new Vector3(0, 0, 0); //<= reset normal
             bool Collision = false; //<= initial state
 
+            // The ship's vertices are placed in the world as the jet is drawn.
+            Matrix shipWorld = Matrix.CreateScale(.05f) * Matrix.CreateFromYawPitchRoll(MathHelper.ToRadians(180), 0f, 0f) * playerShipMatrix * Matrix.CreateTranslation(playerReference.GetPosition());
+
             // Bone transforms are copied on every call, so a model with nested bones still gives
             // world positions.
             Matrix[] boneTransforms = new Matrix[mEnvironmentModel.Bones.Count]; //bones (includes background,rocket,center)
@@ -210,9 +213,6 @@ namespace TronGame.Classes.Helper_Classes
                             // is twice the triangle's area.
                             triangleNormal = Vector3.Cross(a, b);
                             
-                            // The ship's vertices are placed in the world as the jet is drawn.
-                            Matrix shipWorld = Matrix.CreateScale(.05f) * Matrix.CreateFromYawPitchRoll(MathHelper.ToRadians(180), 0f, 0f) * playerShipMatrix * Matrix.CreateTranslation(playerReference.GetPosition());
-
                             //test all ship triangles against the environment triangle, to see if collsion has occured
                             for (int j = 0; j < trianglesShip.Count; j++)
                             {
