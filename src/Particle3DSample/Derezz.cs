@@ -50,13 +50,13 @@ namespace Particle3DSample
             mVelocity.Z = 0;
         }
 
-        public bool Update(TimeSpan ellaspedTime)
+        public bool Update(TimeSpan elapsedTime)
         {
-            float ellaspedSec = (float)ellaspedTime.TotalSeconds;
-            mPosition += mVelocity * ellaspedSec;
+            float elapsedSeconds = (float)elapsedTime.TotalSeconds;
+            mPosition += mVelocity * elapsedSeconds;
             // Age is added before the check, so the update that crosses the lifespan emits
             // nothing.
-            mAge += ellaspedSec;
+            mAge += elapsedSeconds;
             // Counts are per burst, not per second: the burst emits 20 + 20 + 100 = 140 particles
             // across the three systems, fewer when a system is null.
             if (mAge < projectileLifespan)

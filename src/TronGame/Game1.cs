@@ -31,7 +31,7 @@ namespace TronGame
             MainMenu_GameState mainMenuGameState = new MainMenu_GameState();
             mainMenuGameState.SetGame(this);
             mainMenuGameState.SetDevices(graphics, Content);
-            mainMenuGameState.InitalizePlayers();
+            mainMenuGameState.InitializePlayers();
             mainMenuGameState.LoadContent();
             mainMenuGameState.LoadSpecificContent();
             mainMenuGameState.SetUpTitleScreen();

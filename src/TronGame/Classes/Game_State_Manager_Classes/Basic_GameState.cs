@@ -121,7 +121,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         /// BlurAmount is read on every ComputeGaussianBlur call, so a new value takes effect the
         /// next time the blur parameters are set.
         /// </summary>
-        public BloomSettings mSettings
+        public BloomSettings Settings
         {
             get { return this.mBloomSettings; }
             set { this.mBloomSettings = value; }
@@ -423,7 +423,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         /// Creates the four local players in slot order, all waiting for input, then splits the
         /// screen four ways. The graphics device must already be set by SetDevices.
         /// </summary>
-        public void InitalizePlayers()
+        public void InitializePlayers()
         {
             Player player1 = new Player(PlayerIndex.One);
             player1.SetState(PlayerStates.MainMenu_WaitForInitalInput);
@@ -534,10 +534,10 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                     // own ship is drawn above unless that player is dead.
                     if (playerIndex != this.mLocalPlayers[I].GetPlayerIndex() && this.mLocalPlayers[I].GetState() != PlayerStates.MainMenu_WaitForInitalInput && this.mLocalPlayers[I].GetState() == PlayerStates.PlayingGame_Alive)
                     {
-                        Matrix myPlayerWord = (Matrix.CreateScale(0.05f)) * (Matrix.CreateFromYawPitchRoll(MathHelper.ToRadians(180), 0f, 0f)) * this.mLocalPlayers[I].GetOrientationMatrix() * Matrix.CreateTranslation(this.mLocalPlayers[I].GetPosition());
-                        this.mShipEffect.Parameters["World"].SetValue(myPlayerWord);
-                        this.mShipEffect.Parameters["WorldViewProjection"].SetValue(myPlayerWord * this.mBasicEffect.View * this.mBasicEffect.Projection);
-                        this.DrawShipModel(this.mLocalPlayers[I].GetShipType(), myPlayerWord, this.mShipEffect, this.mLocalPlayers[I].mShip.GetEnergyTimer(), this.mLocalPlayers[I].mShip.GetEnergyActive());
+                        Matrix otherPlayerWorld = (Matrix.CreateScale(0.05f)) * (Matrix.CreateFromYawPitchRoll(MathHelper.ToRadians(180), 0f, 0f)) * this.mLocalPlayers[I].GetOrientationMatrix() * Matrix.CreateTranslation(this.mLocalPlayers[I].GetPosition());
+                        this.mShipEffect.Parameters["World"].SetValue(otherPlayerWorld);
+                        this.mShipEffect.Parameters["WorldViewProjection"].SetValue(otherPlayerWorld * this.mBasicEffect.View * this.mBasicEffect.Projection);
+                        this.DrawShipModel(this.mLocalPlayers[I].GetShipType(), otherPlayerWorld, this.mShipEffect, this.mLocalPlayers[I].mShip.GetEnergyTimer(), this.mLocalPlayers[I].mShip.GetEnergyActive());
                     }
                 }
 
@@ -566,48 +566,48 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             {
                 if (this.mLocalPlayers[I].GetState() != PlayerStates.MainMenu_WaitForInitalInput)
                 {
-                    List<RibbonSegment> ribbions = mLocalPlayers[I].GetRibbonSegments();
-                    for (int j = 0; j < ribbions.Count; j++)
+                    List<RibbonSegment> ribbons = mLocalPlayers[I].GetRibbonSegments();
+                    for (int j = 0; j < ribbons.Count; j++)
                     {
-                        if (ribbions[j] != null)
+                        if (ribbons[j] != null)
                         {
-                            RibbonSegment ribbionTemp = ribbions[j];
-                            if (ribbionTemp.mListOfTriangles.Count > 0)
+                            RibbonSegment ribbonTemp = ribbons[j];
+                            if (ribbonTemp.mListOfTriangles.Count > 0)
                             {
-                                VertexPositionColor[] tempVertexPositionColor = new VertexPositionColor[ribbionTemp.mListOfVertices.Count];
+                                VertexPositionColor[] tempVertexPositionColor = new VertexPositionColor[ribbonTemp.mListOfVertices.Count];
                                 // Each triangle takes three indices. Indices are stored as 16-bit
                                 // shorts, so a segment's vertex indices must stay below 32768.
-                                short[] tempTriangleArrays = new short[ribbionTemp.mListOfTriangles.Count * 3];
+                                short[] tempTriangleArrays = new short[ribbonTemp.mListOfTriangles.Count * 3];
 
-                                for (int T = 0; T < ribbionTemp.mListOfVertices.Count; T++)
+                                for (int T = 0; T < ribbonTemp.mListOfVertices.Count; T++)
                                 {
-                                    tempVertexPositionColor[T].Position = ribbionTemp.mListOfVertices[T].Position;
+                                    tempVertexPositionColor[T].Position = ribbonTemp.mListOfVertices[T].Position;
                                     // The last 8 vertices of each segment get alpha 32 out of 255,
                                     // about 12.5%. All other vertices keep their stored alpha.
-                                    if (T >= ribbionTemp.mListOfVertices.Count - 8)
+                                    if (T >= ribbonTemp.mListOfVertices.Count - 8)
                                     {
-                                        tempVertexPositionColor[T].Color = ribbionTemp.mListOfVertices[T].Color;
+                                        tempVertexPositionColor[T].Color = ribbonTemp.mListOfVertices[T].Color;
                                         tempVertexPositionColor[T].Color.A = 32;
                                     }
                                     else
                                     {
-                                        tempVertexPositionColor[T].Color = ribbionTemp.mListOfVertices[T].Color;
+                                        tempVertexPositionColor[T].Color = ribbonTemp.mListOfVertices[T].Color;
                                     }
                                 }
-                                for (int T = 0; T < ribbionTemp.mListOfTriangles.Count; T++)
+                                for (int T = 0; T < ribbonTemp.mListOfTriangles.Count; T++)
                                 {
-                                    tempTriangleArrays[T * 3] = (short)(ribbionTemp.mListOfTriangles[T].X);
-                                    tempTriangleArrays[T * 3 + 1] = (short)(ribbionTemp.mListOfTriangles[T].Y);
-                                    tempTriangleArrays[T * 3 + 2] = (short)(ribbionTemp.mListOfTriangles[T].Z);
+                                    tempTriangleArrays[T * 3] = (short)(ribbonTemp.mListOfTriangles[T].X);
+                                    tempTriangleArrays[T * 3 + 1] = (short)(ribbonTemp.mListOfTriangles[T].Y);
+                                    tempTriangleArrays[T * 3 + 2] = (short)(ribbonTemp.mListOfTriangles[T].Z);
                                 }
 
-                                if (ribbionTemp.mListOfVertices.Count > 0 && ribbionTemp.mListOfTriangles.Count > 0)
+                                if (ribbonTemp.mListOfVertices.Count > 0 && ribbonTemp.mListOfTriangles.Count > 0)
                                 {
                                     // The pass is applied after View and Projection were set for
                                     // this viewport. World stays identity, so ribbon vertices are
                                     // drawn at their stored positions.
                                     this.mRibbonEffect.CurrentTechnique.Passes[0].Apply();
-                                    this.mGraphics.GraphicsDevice.DrawUserIndexedPrimitives<VertexPositionColor>(PrimitiveType.TriangleList, tempVertexPositionColor, 0, ribbionTemp.mListOfVertices.Count, tempTriangleArrays, 0, ribbionTemp.mListOfTriangles.Count);
+                                    this.mGraphics.GraphicsDevice.DrawUserIndexedPrimitives<VertexPositionColor>(PrimitiveType.TriangleList, tempVertexPositionColor, 0, ribbonTemp.mListOfVertices.Count, tempTriangleArrays, 0, ribbonTemp.mListOfTriangles.Count);
                                 }
                             }
                         }
@@ -786,7 +786,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             }
             for (int I = 0; I < ribbonListTemp.Count; I++)
             {
-                if (this.mCollisionManager.LocationRibbionCollisionCheck(location, ribbonListTemp[I]))
+                if (this.mCollisionManager.LocationRibbonCollisionCheck(location, ribbonListTemp[I]))
                 {
                     return true;
                 }
@@ -811,7 +811,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
             for (int I = 0; I < ribbonListTemp.Count; I++)
             {
-                if (this.mCollisionManager.PlayerRibbionCollisionCheck(playerReference, ribbonListTemp[I]))
+                if (this.mCollisionManager.PlayerRibbonCollisionCheck(playerReference, ribbonListTemp[I]))
                 {
                     playerReference.IncreaseDeaths();
 
@@ -958,11 +958,11 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 true, SurfaceFormat.Vector4, DepthFormat.Depth24Stencil8, 0, RenderTargetUsage.PreserveContents);
         }
 
-        public void SetDevices(GraphicsDeviceManager graphicsDeviceManager, ContentManager contentManger)
+        public void SetDevices(GraphicsDeviceManager graphicsDeviceManager, ContentManager contentManager)
         {
             // This must run before LoadContent, which loads through the content manager set here.
             this.mGraphics = graphicsDeviceManager;
-            this.mContentManager = contentManger;
+            this.mContentManager = contentManager;
             this.mSpriteBatch = new SpriteBatch(this.mGraphics.GraphicsDevice);
 
             // The full-window viewport is captured here, so later window size changes are not
@@ -1264,7 +1264,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
         float ComputeGaussianBlur(float n)
         {
-            float theta = mSettings.BlurAmount;
+            float theta = Settings.BlurAmount;
 
             // The leading factor is the same for every tap and cancels in the normalisation, so
             // only the exp term shapes the blur. With theta 2 the raw weights scale as 1, 0.88 and

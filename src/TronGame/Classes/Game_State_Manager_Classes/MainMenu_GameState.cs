@@ -248,8 +248,8 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         private void StartScreen()
         {
             // The same join press that leaves the title screen also joins that player, because
-            // CheckForInitalPlayerInput changes player states as it checks.
-            if (CheckForInitalPlayerInput() == true)
+            // CheckForInitialPlayerInput changes player states as it checks.
+            if (CheckForInitialPlayerInput() == true)
             {
                 mainMenuState = MainMenuState.PlayerJoinScreen;
                 // Per-player switch delays and the input grace counter restart on every entry to
@@ -264,7 +264,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
         private void PlayerJoiningScreen(float deltaTime)
         {
-            CheckForInitalPlayerInput();
+            CheckForInitialPlayerInput();
             // For the first 60 updates after the join screen opens, ship selection input is
             // ignored, so the A press that opened the screen cannot also confirm a jet.
             if( mSwitchTimer > 60)
@@ -329,11 +329,11 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                         if (mLocalPlayers[x].GetState() == PlayerStates.MainMenu_Ready)
                         {
                             // Holding the right trigger together with Y, or the minus key, while
-                            // the match starts turns dzMode on for the whole match, not only for
-                            // that player.
+                            // the match starts turns dangerZoneMode on for the whole match, not
+                            // only for that player.
                             if( (mLocalPlayers[x].GetInputHandler().GetRightTrigger() != 0f && mLocalPlayers[x].GetInputHandler().GetY()) || Keyboard.GetState().IsKeyDown(Keys.OemMinus) == true)
                             {
-                                newGameState.dzMode = true;
+                                newGameState.dangerZoneMode = true;
                             }
                             // Position is set on the menu ship before it is replaced below, so the
                             // new ship keeps whatever start position its own constructor gives;
@@ -385,7 +385,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         /// gamepad's A button. Returns true if any join button is held, including by players who
         /// have already joined.
         /// </summary>
-        private bool CheckForInitalPlayerInput()
+        private bool CheckForInitialPlayerInput()
         {
             bool playerHasJoined = false;
 

@@ -16,8 +16,8 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         private const int NUMBER_OF_LOCAL_PLAYERS_IN_GAME = 4;
 
         // ENVIROMENT RELATED
-        public Boolean dzMode;
-        Model mEnviromentModel;
+        public Boolean dangerZoneMode;
+        Model mEnvironmentModel;
 
         private Dictionary<string, Material> mMaterialDictionary = new Dictionary<string, Material>();
 
@@ -108,7 +108,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
         Texture2D defaultGlowTexture;
 
-        protected bool collisonUpdate = false;
+        protected bool collisionUpdate = false;
         protected int eHitCount = 0;
         //ENDOF GLOW RELATED
 
@@ -124,20 +124,20 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         /// </summary>
         public override void Update(float deltaTime)
         {
-            // Create the ellsaped time including the timescale scalar.
-            TimeSpan ellaspedTime = new TimeSpan(0, 0, 0, 0, (int)(deltaTime * (15.0f)));
+            // Create the elapsed time including the timescale scalar.
+            TimeSpan elapsedTime = new TimeSpan(0, 0, 0, 0, (int)(deltaTime * (15.0f)));
             // One Update advances the match clock by deltaTime * 15 milliseconds, truncated to
             // whole milliseconds. With deltaTime 16 that is 240 ms, or 2,400,000 ticks. Against
             // the four-minute limit of 2,400,000,000 ticks, the match then ends after 1,000
             // updates. A deltaTime below about 0.067 adds nothing.
-            mCurrentMatchTime += ellaspedTime.Ticks;
+            mCurrentMatchTime += elapsedTime.Ticks;
 
             currentDerezzUpdateTimer += deltaTime;
             // Derezz systems advance only once at least 20 units of deltaTime have built up. They
             // are handed just this frame's scaled span, not the total since their last run.
             if (currentDerezzUpdateTimer >= derezzUpdateLimit)
             {
-                UpdateDerezzSystems(ellaspedTime);
+                UpdateDerezzSystems(elapsedTime);
                 currentDerezzUpdateTimer = 0.0f;
             }
 
@@ -189,40 +189,40 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                             mLocalPlayers[i].GetShip().SetGunFired(false);
                         }
 
-                        Vector3 hitLocation = new Vector3(0.0f, 0.0f, 0.0f);
-                        Vector3 enviromentVelocity = new Vector3(0.0f, 0.0f, 0.0f);
-                        // Environment collisions run only on frames where collisonUpdate is true.
+                        Vector3 triangleNormal = new Vector3(0.0f, 0.0f, 0.0f);
+                        Vector3 closestPoint = new Vector3(0.0f, 0.0f, 0.0f);
+                        // Environment collisions run only on frames where collisionUpdate is true.
                         // The flag flips at the end of every Update, so each player is tested
                         // against the city every other frame.
-                        if(collisonUpdate)
+                        if(collisionUpdate)
                         {
-                            Matrix enviromentMatrix = mLocalPlayers[i].GetOrientationMatrix();
+                            Matrix playerShipMatrix = mLocalPlayers[i].GetOrientationMatrix();
                             // Thirty-character buffer passed by ref;
-                            // PlayerEnviromentCollisionCheck fills it with the name of the mesh
+                            // PlayerEnvironmentCollisionCheck fills it with the name of the mesh
                             // that was hit.
-                            string collisonType = new string('\0', 30);
+                            string collisionObjectName = new string('\0', 30);
 
-                            if (mCollisionManager.PlayerEnviromentCollisionCheck(mLocalPlayers[i], enviromentMatrix, ref hitLocation, ref enviromentVelocity, ref collisonType))
+                            if (mCollisionManager.PlayerEnvironmentCollisionCheck(mLocalPlayers[i], playerShipMatrix, ref triangleNormal, ref closestPoint, ref collisionObjectName))
                             {
                                 // eHitCount goes up only when the player is not invincible, or
                                 // when the mesh maps to type 6 (the lightBeam meshes in
                                 // ReturnCollisionType). The death below is applied either way.
-                                if (mLocalPlayers[i].GetInvincibleTimer() == 0 || ReturnCollisionType(collisonType) == 6)
+                                if (mLocalPlayers[i].GetInvincibleTimer() == 0 || ReturnCollisionType(collisionObjectName) == 6)
                                     eHitCount++;
                                 mLocalPlayers[i].IncreaseDeaths();
                                 mLocalPlayers[i].SetState(PlayerStates.PlayingGame_Dead);
 
                                 mLocalPlayers[i].ResetRespawnTimer();
                                 PlayKillSoundEffects(ShipType.Iso, mLocalPlayers[i].GetShipType(), false);
-                                Vector3 distance = mLocalPlayers[i].GetPosition() - enviromentVelocity;
-                                mLocalPlayers[i].mShip.IncreaseVelocity(hitLocation * 10.0f);
+                                Vector3 distance = mLocalPlayers[i].GetPosition() - closestPoint;
+                                mLocalPlayers[i].mShip.IncreaseVelocity(triangleNormal * 10.0f);
                                
                                 // A skyDome hit still kills the player and counts a death above.
                                 // Only a hit on anything else ends the ribbon, stops the idle loop
                                 // and spawns the derezz explosion. The comparison is exact, so it
                                 // relies on the collision check writing just the mesh name into
-                                // collisonType.
-                                if (string.Compare(collisonType, "skyDome") != 0)
+                                // collisionObjectName.
+                                if (string.Compare(collisionObjectName, "skyDome") != 0)
                                 {
                                     mLocalPlayers[i].SetState(PlayerStates.PlayingGame_Dead);
                                     mLocalPlayers[i].mShip.EndRibbon();
@@ -255,8 +255,8 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             // Check if the round has ended.
             if ((mCurrentMatchTime >= mMatchTimeLimit.Ticks) || (GetHighestScore() >= mScoreLimit))
             {
-                Results_GameState pauseGameState = new Results_GameState();
-                pauseGameState.SetUpGameState(this);
+                Results_GameState resultsGameState = new Results_GameState();
+                resultsGameState.SetUpGameState(this);
                 // The viewport is switched to a single full-window layout while the results state
                 // is set up, then set back to the in-game player count.
                 SetupViewports(1);
@@ -271,16 +271,16 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 mSongManager.Clean();
                 // The state switch takes effect through gameStateSwitch; this Update keeps running
                 // until it returns.
-                gameStateSwitch = pauseGameState;
+                gameStateSwitch = resultsGameState;
                 SetupViewports(NUMBER_OF_LOCAL_PLAYERS_IN_GAME);
             }
 
             // Toggling here sets the every-other-frame rhythm of the environment check; the
             // match-end test above runs before the flip.
-            if (collisonUpdate)
-                collisonUpdate = false;
-            else if (!collisonUpdate)
-                collisonUpdate = true;
+            if (collisionUpdate)
+                collisionUpdate = false;
+            else if (!collisionUpdate)
+                collisionUpdate = true;
         }
 
         /// <summary>
@@ -340,16 +340,16 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
         public override void Draw(bool IsRunningSlowly)
         {
-            // The per-player glow path (oldDraw) is the one in use; newDraw is not called from
-            // here.
-            oldDraw();
+            // The per-player glow path (DrawWithViewportGlow) is the one in use;
+            // DrawWithWindowGlow is not called from here.
+            DrawWithViewportGlow();
         }
 
         /// <summary>
         /// Draws every player's color and glow passes into two full-window targets. The whole glow
         /// target is then blurred once and composited, with the HUD drawn onto the scene target.
         /// </summary>
-        public void newDraw()
+        public void DrawWithWindowGlow()
         {
             mGraphics.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, Color.Black, 10.0f, 0);
 
@@ -421,7 +421,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         /// and back, then copied into that player's rectangle of glowRenderTarget. The final quad
         /// combines the blurred glow with the scene, and particles and HUD go on top unblurred.
         /// </summary>
-        public void oldDraw()
+        public void DrawWithViewportGlow()
         {
             // With mGlowUpdate at 0, DrawPlayerViewportCity does not set the player viewport
             // during the glow pass, so the glow city is drawn with whatever viewport is current.
@@ -671,7 +671,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                                 // or right) makes the smallest angle with the direction to the
                                 // other player. Up is the default, at the top 10% of the screen.
                                 float closestDirection = (float)(Math.Acos(Vector3.Dot(baseDirection, playerReference.GetOrientationMatrix().Up)));
-                                float isoIconAngle = 0.0f;
+                                float iconAngle = 0.0f;
 
                                 // The (j - 2) * 20 offset spreads the icons along the edge so
                                 // players do not overlap: j = 0 sits 40 pixels before the centre,
@@ -687,21 +687,21 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                                     // The angle is in degrees and is turned so the icon points
                                     // toward its edge; it is converted to radians only in the Draw
                                     // call.
-                                    isoIconAngle = 180.0f;
+                                    iconAngle = 180.0f;
                                 }
                                 if ((float)(Math.Acos(Vector3.Dot(baseDirection, playerReference.GetOrientationMatrix().Left))) < closestDirection)
                                 {
                                     closestDirection = (float)(Math.Acos(Vector3.Dot(baseDirection, playerReference.GetOrientationMatrix().Left)));
                                     iconPosition.X = mGraphics.GraphicsDevice.Viewport.Width * 0.1f;
                                     iconPosition.Y = mGraphics.GraphicsDevice.Viewport.Height / 2 + ((j - 2) * 20.0f);
-                                    isoIconAngle = 270.0f;
+                                    iconAngle = 270.0f;
                                 }
                                 if ((float)(Math.Acos(Vector3.Dot(baseDirection, playerReference.GetOrientationMatrix().Right))) < closestDirection)
                                 {
                                     closestDirection = (float)(Math.Acos(Vector3.Dot(baseDirection, playerReference.GetOrientationMatrix().Right)));
                                     iconPosition.X = mGraphics.GraphicsDevice.Viewport.Width * 0.9f;
                                     iconPosition.Y = mGraphics.GraphicsDevice.Viewport.Height / 2 + ((j - 2) * 20.0f);
-                                    isoIconAngle = 90.0f;
+                                    iconAngle = 90.0f;
                                 }
 
                                 //Draw Icons
@@ -723,7 +723,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
                                 mSpriteBatch.Begin();
 
-                                mSpriteBatch.Draw(playerIconTexture, new Rectangle((int)iconPosition.X, (int)iconPosition.Y, playerIconTexture.Width, playerIconTexture.Height), new Rectangle(0, 0, playerIconTexture.Width, playerIconTexture.Height), Color.White, MathHelper.ToRadians(isoIconAngle), new Vector2(0.0f, 0.0f), SpriteEffects.None, 0.0f);
+                                mSpriteBatch.Draw(playerIconTexture, new Rectangle((int)iconPosition.X, (int)iconPosition.Y, playerIconTexture.Width, playerIconTexture.Height), new Rectangle(0, 0, playerIconTexture.Width, playerIconTexture.Height), Color.White, MathHelper.ToRadians(iconAngle), new Vector2(0.0f, 0.0f), SpriteEffects.None, 0.0f);
 
                                 mSpriteBatch.End();
 
@@ -740,11 +740,11 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
                     // The reticle quad is a tenth of its texture size (halved again with more than
                     // two players) and faces back toward the pilot.
-                    Quad mTargetingQuad = new Quad(Vector3.Zero, playerReference.GetOrientationMatrix().Backward, playerReference.GetOrientationMatrix().Up, (mUITargetingReticule.Width / scalarAmount / 10.0f),
+                    Quad targetingQuad = new Quad(Vector3.Zero, playerReference.GetOrientationMatrix().Backward, playerReference.GetOrientationMatrix().Up, (mUITargetingReticule.Width / scalarAmount / 10.0f),
                                                    (mUITargetingReticule.Height / scalarAmount / 10.0f));
                     targetEffect.Texture = mUITargetingReticule;
                     // The reticle is placed 200 units ahead of the ship along its forward axis.
-                    DrawQuad(mTargetingQuad, playerReference.GetPosition() + (playerReference.GetOrientationMatrix().Forward * 200.0f));
+                    DrawQuad(targetingQuad, playerReference.GetPosition() + (playerReference.GetOrientationMatrix().Forward * 200.0f));
                 }
 
                 mGraphics.GraphicsDevice.BlendState = mRegularBlendState;
@@ -765,8 +765,8 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
             // Draw the environment for this player.
             // start by obtaining all the environment bone transforms.
-            Matrix[] environmentTransforms = new Matrix[mEnviromentModel.Bones.Count];
-            mEnviromentModel.CopyAbsoluteBoneTransformsTo(environmentTransforms);
+            Matrix[] environmentTransforms = new Matrix[mEnvironmentModel.Bones.Count];
+            mEnvironmentModel.CopyAbsoluteBoneTransformsTo(environmentTransforms);
 
             // set the camera position.
             mCityEffect.Parameters["CameraPosition"].SetValue(myPlayer.GetCamera().mPosition);
@@ -777,7 +777,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 if (myEffectTechnique != EffectTechniques.Glow || mGlowUpdate == 1)
                     mGraphics.GraphicsDevice.Viewport = myPlayer.GetViewport();
 
-                foreach (ModelMesh mesh in mEnviromentModel.Meshes)
+                foreach (ModelMesh mesh in mEnvironmentModel.Meshes)
                 {
                     BoundingFrustum tempBoundingFrustum = new BoundingFrustum(myPlayer.GetCamera().mViewMatrix * myPlayer.GetCamera().mProjectionMatrix);
 
@@ -1352,13 +1352,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         public override void LoadSpecificContent()
         {
             //*******************ENVIROMENT STUFF***********************
-            mEnviromentModel = mContentManager.Load<Model>("Models\\Enviroment\\tronLevel3");
+            mEnvironmentModel = mContentManager.Load<Model>("Models\\Enviroment\\tronLevel3");
             // The collision manager tests against the same model instance that is drawn.
-            mCollisionManager.SetEnviromentModel(mEnviromentModel);
+            mCollisionManager.SetEnvironmentModel(mEnvironmentModel);
             //**********************************************************
 
             //Load Music
-            if (!dzMode)
+            if (!dangerZoneMode)
             {
                 mSongManager.AddSong(mContentManager.Load<Song>("Audio\\Music\\14 - Solar Sailer (Remixed By Pretty Lights)"), false);
                 mSongManager.AddSong(mContentManager.Load<Song>("Audio\\Music\\BattleIntro"), false);
@@ -1366,7 +1366,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 mSongManager.AddSong(mContentManager.Load<Song>("Audio\\Music\\10 - Encom Part 2 (Remixed By Com Truise)"), false);
                 mSongManager.AddSong(mContentManager.Load<Song>("Audio\\Music\\01 - Danger Zone (Album Version)"), false);
             }
-            else if(dzMode == true)
+            else if(dangerZoneMode == true)
             {
                 mSongManager.AddSong(mContentManager.Load<Song>("Audio\\Music\\01 - Danger Zone (Album Version)"), false);
             }
@@ -1434,10 +1434,10 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
             // assign the values to the bloom combine effect.
             EffectParameterCollection parameters = mBloomCombineEffect.Parameters;
-            parameters["BloomIntensity"].SetValue(mSettings.BloomIntensity);
-            parameters["BaseIntensity"].SetValue(mSettings.BaseIntensity);
-            parameters["BloomSaturation"].SetValue(mSettings.BloomSaturation);
-            parameters["BaseSaturation"].SetValue(mSettings.BaseSaturation);
+            parameters["BloomIntensity"].SetValue(Settings.BloomIntensity);
+            parameters["BaseIntensity"].SetValue(Settings.BaseIntensity);
+            parameters["BloomSaturation"].SetValue(Settings.BloomSaturation);
+            parameters["BaseSaturation"].SetValue(Settings.BaseSaturation);
 
             //*******************UI STUFF*****************************
             mHealthShellTexture = mContentManager.Load<Texture2D>("GUI\\Ingame UI\\uiHealth");
@@ -1606,13 +1606,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         }
 
         // **************** PARTICLE SYSTEMS RELATED ******************//
-        private void UpdateDerezzSystems(TimeSpan ellaspedTime)
+        private void UpdateDerezzSystems(TimeSpan elapsedTime)
         {
             // The index advances only when the system is kept, so removing one does not skip the
             // next. A system is dropped once its Update returns false.
             for (int j = 0; j < mDerezzSystems.Count; )
             {
-                if (!mDerezzSystems[j].Update(ellaspedTime))
+                if (!mDerezzSystems[j].Update(elapsedTime))
                 {
                     mDerezzSystems.RemoveAt(j);
                 }

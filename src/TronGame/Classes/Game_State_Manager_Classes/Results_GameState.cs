@@ -30,7 +30,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 MainMenu_GameState titleGameState = new MainMenu_GameState();
                 titleGameState.SetGame(mGame);
                 titleGameState.SetDevices(mGraphics, mContentManager);
-                titleGameState.InitalizePlayers();
+                titleGameState.InitializePlayers();
                 titleGameState.SetUpTitleScreen();
                 gameStateSwitch = titleGameState;
             }

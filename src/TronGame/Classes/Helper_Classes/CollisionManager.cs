@@ -8,7 +8,7 @@ namespace TronGame.Classes.Helper_Classes
 {
     /// <summary>
     /// Collision tests for ships, points and bullets against ribbons, the arena model and each
-    /// other. SetShipBoundingVolumes and SetEnviromentModel must run before any check that uses the
+    /// other. SetShipBoundingVolumes and SetEnvironmentModel must run before any check that uses the
     /// ship volumes or the arena.
     /// </summary>
     sealed class CollisionManager
@@ -24,7 +24,7 @@ namespace TronGame.Classes.Helper_Classes
         /// Returns true once the ship centre lies within 10 units of any triangle of the segment. A
         /// null segment gives false.
         /// </summary>
-        public bool PlayerRibbionCollisionCheck(Player playerReference, RibbonSegment ribbonSegment)
+        public bool PlayerRibbonCollisionCheck(Player playerReference, RibbonSegment ribbonSegment)
         {
             bool Collision = false;
             // The shared ship sphere is moved here, so its centre always reflects the last checked
@@ -73,7 +73,7 @@ namespace TronGame.Classes.Helper_Classes
         /// Same test as the ship check, but for an arbitrary point, with a broad-phase sphere twice
         /// the ship radius.
         /// </summary>
-        public bool LocationRibbionCollisionCheck(Vector3 location, RibbonSegment ribbonSegment)
+        public bool LocationRibbonCollisionCheck(Vector3 location, RibbonSegment ribbonSegment)
         {
             bool Collision = false;
 
@@ -121,7 +121,7 @@ namespace TronGame.Classes.Helper_Classes
         /// the closest point and the mesh name. The normal is reset on entry, but closestPoint
         /// keeps the last tested value even on a miss.
         /// </summary>
-        public bool PlayerEnviromentCollisionCheck(
+        public bool PlayerEnvironmentCollisionCheck(
                                                     Player playerReference, //pass in player
                                                     Matrix playerShipMatrix, //pass in players matrix
                                                     ref Vector3 triangleNormal, //pass in normal which will be set
@@ -275,7 +275,7 @@ namespace TronGame.Classes.Helper_Classes
         /// True when the bullet sphere centre comes within its radius of any arena triangle. Meshes
         /// whose enlarged sphere misses the bullet are skipped.
         /// </summary>
-        public bool EnviromentBulletCollisionCheck(Model bulletModel, Bullet bulletReference)
+        public bool EnvironmentBulletCollisionCheck(Model bulletModel, Bullet bulletReference)
         {
 
 
@@ -720,9 +720,9 @@ namespace TronGame.Classes.Helper_Classes
             mShipBoundingBox = BoundingBox.CreateFromPoints(verticesShip);
 
         }
-        public void SetEnviromentModel(Model newEnviroment)
+        public void SetEnvironmentModel(Model newEnvironment)
         {
-            mEnvironmentModel = newEnviroment;
+            mEnvironmentModel = newEnvironment;
         }
 
         /// <summary>

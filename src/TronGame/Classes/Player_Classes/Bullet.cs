@@ -9,22 +9,22 @@ namespace TronGame.Classes.Player_Classes
     /// </summary>
     public class Bullet
     {
-        Vector3 mPositon;
+        Vector3 mPosition;
         Vector3 mVelocity;
 
         int mLifeTime;
 
         public Vector3 GetPosition()
-        { return mPositon; }
+        { return mPosition; }
 
         public void SetPosition( Vector3 newPosition )
-        { mPositon = newPosition; }
+        { mPosition = newPosition; }
 
         public void UpdatePosition( float deltaTime)
         {
             // Velocity is in units per second when deltaTime is in seconds; for example, a
             // velocity of 10 over 0.5 seconds moves the bullet 5 units.
-            mPositon += (mVelocity * deltaTime);
+            mPosition += (mVelocity * deltaTime);
         }
 
         public void SetVelocity(Vector3 newVelocity)

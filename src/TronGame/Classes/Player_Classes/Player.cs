@@ -458,9 +458,9 @@ namespace TronGame.Classes.Player_Classes
                                                 0.1f, 16000.0f);
         }
 
-        public void SetShipType(ShipType newplayerType)
+        public void SetShipType(ShipType newPlayerType)
         {
-            mShipType = newplayerType;
+            mShipType = newPlayerType;
         }
 
         public void UpdateBullets(float deltaTime)

@@ -94,15 +94,15 @@ namespace TronGame.Classes.Player_Classes
         {
             Vector3 orientationBackwards = playerReference.GetOrientationMatrix().Backward;
             Vector3 orientationUp = playerReference.GetOrientationMatrix().Up;
-            Vector3 orientationRight = playerReference.GetOrientationMatrix().Left;
+            Vector3 orientationLeft = playerReference.GetOrientationMatrix().Left;
             VertexPositionColor TR;
-            TR.Position = playerReference.GetPosition() + 20 * orientationBackwards + 10*orientationUp + 2.5f*orientationRight;
+            TR.Position = playerReference.GetPosition() + 20 * orientationBackwards + 10*orientationUp + 2.5f*orientationLeft;
             VertexPositionColor BR;
-            BR.Position = playerReference.GetPosition() + 20 * orientationBackwards + -10* orientationUp + 2.5f*orientationRight;
+            BR.Position = playerReference.GetPosition() + 20 * orientationBackwards + -10* orientationUp + 2.5f*orientationLeft;
             VertexPositionColor TL;
-            TL.Position = playerReference.GetPosition() + 20 * orientationBackwards + 10* orientationUp + -2.5f*orientationRight;
+            TL.Position = playerReference.GetPosition() + 20 * orientationBackwards + 10* orientationUp + -2.5f*orientationLeft;
             VertexPositionColor BL;
-            BL.Position = playerReference.GetPosition() + 20 * orientationBackwards + -10 * orientationUp + -2.5f*orientationRight;
+            BL.Position = playerReference.GetPosition() + 20 * orientationBackwards + -10 * orientationUp + -2.5f*orientationLeft;
             Color color = GetRibbonColor(playerReference.GetShipType());
             TR.Color = color;
             BR.Color = color;
@@ -129,9 +129,9 @@ namespace TronGame.Classes.Player_Classes
             Vector3 aSecondTriangle = new Vector3(TRIndex, BRIndex, prevBRIndex);
             Vector3 bFirstTriangle = new Vector3(prevBRIndex, BRIndex, prevBLIndex);
             Vector3 bSecondTriangle = new Vector3(BRIndex, BLIndex, prevBLIndex);
-            Vector3 cFistTriangle = new Vector3(prevBLIndex, BLIndex, prevTLIndex);
+            Vector3 cFirstTriangle = new Vector3(prevBLIndex, BLIndex, prevTLIndex);
             Vector3 cSecondTriangle = new Vector3(BLIndex, TLIndex, prevTLIndex);
-            Vector3 dFistTriangle = new Vector3(prevTLIndex, TLIndex, prevTRIndex);
+            Vector3 dFirstTriangle = new Vector3(prevTLIndex, TLIndex, prevTRIndex);
             Vector3 dSecondTriangle = new Vector3(TLIndex, TRIndex, prevTRIndex);
 
             mListOfVertices.Add(TR);
@@ -145,9 +145,9 @@ namespace TronGame.Classes.Player_Classes
                 mListOfTriangles.Add(aSecondTriangle);
                 mListOfTriangles.Add(bFirstTriangle);
                 mListOfTriangles.Add(bSecondTriangle);
-                mListOfTriangles.Add(cFistTriangle);
+                mListOfTriangles.Add(cFirstTriangle);
                 mListOfTriangles.Add(cSecondTriangle);
-                mListOfTriangles.Add(dFistTriangle);
+                mListOfTriangles.Add(dFirstTriangle);
                 mListOfTriangles.Add(dSecondTriangle);
             }
 
@@ -159,19 +159,19 @@ namespace TronGame.Classes.Player_Classes
         /// Same as the overload above, but with the position, half-size (X is half the width, Y is
         /// half the height), orientation and colour supplied by the caller.
         /// </summary>
-        public void AddNewRibbonSegment(Vector3 ribbonPositon, Vector2 ribbonSize, Matrix orientation, ShipType playerType)
+        public void AddNewRibbonSegment(Vector3 ribbonPosition, Vector2 ribbonSize, Matrix orientation, ShipType playerType)
         {
             Vector3 orientationBackwards = orientation.Backward;
             Vector3 orientationUp = orientation.Up;
-            Vector3 orientationRight = orientation.Left;
+            Vector3 orientationLeft = orientation.Left;
             VertexPositionColor TR;
-            TR.Position = ribbonPositon + 20 * orientationBackwards + ribbonSize.Y* orientationUp + ribbonSize.X * orientationRight;
+            TR.Position = ribbonPosition + 20 * orientationBackwards + ribbonSize.Y* orientationUp + ribbonSize.X * orientationLeft;
             VertexPositionColor BR;
-            BR.Position =ribbonPositon + 20 * orientationBackwards + -ribbonSize.Y * orientationUp + ribbonSize.X * orientationRight;
+            BR.Position =ribbonPosition + 20 * orientationBackwards + -ribbonSize.Y * orientationUp + ribbonSize.X * orientationLeft;
             VertexPositionColor TL;
-            TL.Position =ribbonPositon + 20 * orientationBackwards + ribbonSize.Y * orientationUp + -ribbonSize.X * orientationRight;
+            TL.Position =ribbonPosition + 20 * orientationBackwards + ribbonSize.Y * orientationUp + -ribbonSize.X * orientationLeft;
             VertexPositionColor BL;
-            BL.Position =ribbonPositon + 20 * orientationBackwards + -ribbonSize.Y * orientationUp + -ribbonSize.X * orientationRight;
+            BL.Position =ribbonPosition + 20 * orientationBackwards + -ribbonSize.Y * orientationUp + -ribbonSize.X * orientationLeft;
             Color color = GetRibbonColor(playerType);
             TR.Color = color;
             BR.Color = color;
@@ -193,9 +193,9 @@ namespace TronGame.Classes.Player_Classes
             Vector3 aSecondTriangle = new Vector3(TRIndex, BRIndex, prevBRIndex);
             Vector3 bFirstTriangle = new Vector3(prevBRIndex, BRIndex, prevBLIndex);
             Vector3 bSecondTriangle = new Vector3(BRIndex, BLIndex, prevBLIndex);
-            Vector3 cFistTriangle = new Vector3(prevBLIndex, BLIndex, prevTLIndex);
+            Vector3 cFirstTriangle = new Vector3(prevBLIndex, BLIndex, prevTLIndex);
             Vector3 cSecondTriangle = new Vector3(BLIndex, TLIndex, prevTLIndex);
-            Vector3 dFistTriangle = new Vector3(prevTLIndex, TLIndex, prevTRIndex);
+            Vector3 dFirstTriangle = new Vector3(prevTLIndex, TLIndex, prevTRIndex);
             Vector3 dSecondTriangle = new Vector3(TLIndex, TRIndex, prevTRIndex);
 
             mListOfVertices.Add(TR);
@@ -211,9 +211,9 @@ namespace TronGame.Classes.Player_Classes
                 mListOfTriangles.Add(aSecondTriangle);
                 mListOfTriangles.Add(bFirstTriangle);
                 mListOfTriangles.Add(bSecondTriangle);
-                mListOfTriangles.Add(cFistTriangle);
+                mListOfTriangles.Add(cFirstTriangle);
                 mListOfTriangles.Add(cSecondTriangle);
-                mListOfTriangles.Add(dFistTriangle);
+                mListOfTriangles.Add(dFirstTriangle);
                 mListOfTriangles.Add(dSecondTriangle);
 
 

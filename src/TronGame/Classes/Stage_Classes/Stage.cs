@@ -45,56 +45,56 @@ namespace TronGame.Classes.Stage_Classes
        /// </summary>
        private void SetUpSpawnPoints()
        {
-           SpawnPoint spawnOnep1 = new SpawnPoint();
-           spawnOnep1.mSpawnPosition = new Vector3(-500.0f, 800.0f, -500.0f);
+           SpawnPoint spawnPoint1 = new SpawnPoint();
+           spawnPoint1.mSpawnPosition = new Vector3(-500.0f, 800.0f, -500.0f);
 
-           SpawnPoint spawnOnep2 = new SpawnPoint();
-           spawnOnep2.mSpawnPosition = new Vector3(-500.0f, 800.0f, 500.0f);
+           SpawnPoint spawnPoint2 = new SpawnPoint();
+           spawnPoint2.mSpawnPosition = new Vector3(-500.0f, 800.0f, 500.0f);
 
-           SpawnPoint spawnOnep3 = new SpawnPoint();
-           spawnOnep3.mSpawnPosition = new Vector3(500.0f, 800.0f, -500.0f);
+           SpawnPoint spawnPoint3 = new SpawnPoint();
+           spawnPoint3.mSpawnPosition = new Vector3(500.0f, 800.0f, -500.0f);
 
-           SpawnPoint spawnOnep4 = new SpawnPoint();
-           spawnOnep4.mSpawnPosition = new Vector3(500.0f, 800.0f, 500.0f);
+           SpawnPoint spawnPoint4 = new SpawnPoint();
+           spawnPoint4.mSpawnPosition = new Vector3(500.0f, 800.0f, 500.0f);
 
-           SpawnPoint spawnOnep5 = new SpawnPoint();
-           spawnOnep5.mSpawnPosition = new Vector3(-1000.0f, 800.0f, -1000.0f);
+           SpawnPoint spawnPoint5 = new SpawnPoint();
+           spawnPoint5.mSpawnPosition = new Vector3(-1000.0f, 800.0f, -1000.0f);
 
-           SpawnPoint spawnOnep6 = new SpawnPoint();
-           spawnOnep6.mSpawnPosition = new Vector3(-1000.0f, 800.0f, 1000.0f);
+           SpawnPoint spawnPoint6 = new SpawnPoint();
+           spawnPoint6.mSpawnPosition = new Vector3(-1000.0f, 800.0f, 1000.0f);
 
-           SpawnPoint spawnOnep7 = new SpawnPoint();
-           spawnOnep7.mSpawnPosition = new Vector3(1000.0f, 800.0f, -1000.0f);
+           SpawnPoint spawnPoint7 = new SpawnPoint();
+           spawnPoint7.mSpawnPosition = new Vector3(1000.0f, 800.0f, -1000.0f);
 
-           SpawnPoint spawnOnep8 = new SpawnPoint();
-           spawnOnep8.mSpawnPosition = new Vector3(1000.0f, 800.0f, 1000.0f);
+           SpawnPoint spawnPoint8 = new SpawnPoint();
+           spawnPoint8.mSpawnPosition = new Vector3(1000.0f, 800.0f, 1000.0f);
 
 
-           SpawnPoint spawnOnep9 = new SpawnPoint();
-           spawnOnep9.mSpawnPosition = new Vector3(-700.0f, 800.0f, -700.0f);
+           SpawnPoint spawnPoint9 = new SpawnPoint();
+           spawnPoint9.mSpawnPosition = new Vector3(-700.0f, 800.0f, -700.0f);
 
-           SpawnPoint spawnOnep10 = new SpawnPoint();
-           spawnOnep10.mSpawnPosition = new Vector3(-700.0f, 800.0f, 700.0f);
+           SpawnPoint spawnPoint10 = new SpawnPoint();
+           spawnPoint10.mSpawnPosition = new Vector3(-700.0f, 800.0f, 700.0f);
 
-           SpawnPoint spawnOnep11 = new SpawnPoint();
-           spawnOnep11.mSpawnPosition = new Vector3(700.0f, 800.0f, -700.0f);
+           SpawnPoint spawnPoint11 = new SpawnPoint();
+           spawnPoint11.mSpawnPosition = new Vector3(700.0f, 800.0f, -700.0f);
 
-           SpawnPoint spawnOnep12 = new SpawnPoint();
-           spawnOnep12.mSpawnPosition = new Vector3(700.0f, 800.0f, 700.0f);
+           SpawnPoint spawnPoint12 = new SpawnPoint();
+           spawnPoint12.mSpawnPosition = new Vector3(700.0f, 800.0f, 700.0f);
 
            // Insertion order here is the index order that GetSpawnPoints callers see.
-           mSpawnPoints.Add(spawnOnep1);
-           mSpawnPoints.Add(spawnOnep2);
-           mSpawnPoints.Add(spawnOnep3);
-           mSpawnPoints.Add(spawnOnep4);
-           mSpawnPoints.Add(spawnOnep5);
-           mSpawnPoints.Add(spawnOnep6);
-           mSpawnPoints.Add(spawnOnep7);
-           mSpawnPoints.Add(spawnOnep8);
-           mSpawnPoints.Add(spawnOnep9);
-           mSpawnPoints.Add(spawnOnep10);
-           mSpawnPoints.Add(spawnOnep11);
-           mSpawnPoints.Add(spawnOnep12);
+           mSpawnPoints.Add(spawnPoint1);
+           mSpawnPoints.Add(spawnPoint2);
+           mSpawnPoints.Add(spawnPoint3);
+           mSpawnPoints.Add(spawnPoint4);
+           mSpawnPoints.Add(spawnPoint5);
+           mSpawnPoints.Add(spawnPoint6);
+           mSpawnPoints.Add(spawnPoint7);
+           mSpawnPoints.Add(spawnPoint8);
+           mSpawnPoints.Add(spawnPoint9);
+           mSpawnPoints.Add(spawnPoint10);
+           mSpawnPoints.Add(spawnPoint11);
+           mSpawnPoints.Add(spawnPoint12);
 
 
 

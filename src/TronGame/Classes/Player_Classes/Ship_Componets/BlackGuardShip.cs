@@ -25,7 +25,7 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
             mBrakeEnergyUsage = 2.0f;
             mBoostEnergyUsage = 1.0f;
 
-            mMaxHeath = 6;
+            mMaxHealth = 6;
         }
     }
 }

@@ -25,7 +25,7 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
             mBrakeScale = 1;
             mBrakeEnergyUsage = 5;
             mBoostEnergyUsage = 0.2f;
-            mMaxHeath = 8;
+            mMaxHealth = 8;
         }
     }
 }

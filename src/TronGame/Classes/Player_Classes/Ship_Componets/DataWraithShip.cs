@@ -21,7 +21,7 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
             mBrakeScale = 1f;
             mBrakeEnergyUsage = 0;
             mBoostEnergyUsage = 0.0f;
-            mMaxHeath = 300;
+            mMaxHealth = 300;
             // The ribbon's cross-section is square, 40.5 units on each side.
             mRibbonGenerator.SetSize(new Vector2(40.5f, 40.5f));
         }

@@ -31,7 +31,7 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
                 mBrakeEnergyUsage = 9.0f;
                 mBoostEnergyUsage = 6.0f;
 
-                mMaxHeath = 4;
+                mMaxHealth = 4;
             }
         }
     }

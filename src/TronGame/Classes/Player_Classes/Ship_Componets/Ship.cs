@@ -25,7 +25,7 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
         protected float mBrakeEnergyUsage = 1;
         protected float mBoostEnergyUsage = 0.5f;
 
-        protected uint mMaxHeath = 3;
+        protected uint mMaxHealth = 3;
 
         protected float mThrustAmount = 2;
 
@@ -316,9 +316,9 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
         {
             mPosition = newPosition;
         }
-        public void SetOrientation(Matrix newOrietation)
+        public void SetOrientation(Matrix newOrientation)
         {
-            mOrientation = newOrietation;
+            mOrientation = newOrientation;
         }
 
         public void SetVelocity(Vector3 newVelocity)
@@ -441,12 +441,12 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
         }
         public void ResetHealth()
         {
-            mHealth = mMaxHeath;
+            mHealth = mMaxHealth;
         }
 
         public uint GetMaxHealth()
         {
-            return mMaxHeath;
+            return mMaxHealth;
         }
         public void ResetEnergy()
         {

@@ -31,7 +31,7 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
                 mBrakeEnergyUsage = 1.0f;
                 mBoostEnergyUsage = 0.5f;
 
-                mMaxHeath = 8;
+                mMaxHealth = 8;
             }
         }
     }
