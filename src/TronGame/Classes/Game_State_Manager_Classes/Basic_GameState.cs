@@ -166,97 +166,97 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         public virtual void LoadContent()
         {
             this.mTronFont = this.mContentManager.Load<SpriteFont>("Font\\tronFont");
-            this.mShip_Model[(int)(0)] = this.mContentManager.Load<Model>("Models\\Player Ships\\lightJetVirus");
-            this.mShip_Model[(int)(1)] = this.mContentManager.Load<Model>("Models\\Player Ships\\lightJetBlackGuard");
-            this.mShip_Model[(int)(2)] = this.mContentManager.Load<Model>("Models\\Player Ships\\lightJetISO");
-            this.mShip_Model[(int)(3)] = this.mContentManager.Load<Model>("Models\\Player Ships\\lightJetTRON");
-            this.mShip_Model[(int)(4)] = this.mContentManager.Load<Model>("Models\\Player Ships\\lightJetClu");
+            this.mShip_Model[(int)ShipType.Virus] = this.mContentManager.Load<Model>("Models\\Player Ships\\lightJetVirus");
+            this.mShip_Model[(int)ShipType.BlackGuard] = this.mContentManager.Load<Model>("Models\\Player Ships\\lightJetBlackGuard");
+            this.mShip_Model[(int)ShipType.Iso] = this.mContentManager.Load<Model>("Models\\Player Ships\\lightJetISO");
+            this.mShip_Model[(int)ShipType.Tron] = this.mContentManager.Load<Model>("Models\\Player Ships\\lightJetTRON");
+            this.mShip_Model[(int)ShipType.Clu] = this.mContentManager.Load<Model>("Models\\Player Ships\\lightJetClu");
 
-            // All ships share the bounding volumes taken from the model in slot 1.
-            this.mCollisionManager.SetShipBoundingVolumes(this.mShip_Model[(int)(1)]);
+            // All ships share the bounding volumes taken from the BlackGuard model.
+            this.mCollisionManager.SetShipBoundingVolumes(this.mShip_Model[(int)ShipType.BlackGuard]);
             this.mBulletModel = this.mContentManager.Load<Model>("Models\\Items\\bullet");
 
             //virusjetCOLORS
-            this.ship_ColorTexture[(int)(0)] =
+            this.ship_ColorTexture[(int)ShipType.Virus] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\virusjetCOLORS");
             //virusjetCOLORS
-            this.ship_GlowTexture[(int)(0)] =
+            this.ship_GlowTexture[(int)ShipType.Virus] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\virusjetCOLORS");
             //virusCOLORS
-            this.pilot_ColorTexture[(int)(0)] =
+            this.pilot_ColorTexture[(int)ShipType.Virus] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\virusCOLORS");
 
             //virusglow
-            this.pilot_GlowTexture[(int)(0)] =
+            this.pilot_GlowTexture[(int)ShipType.Virus] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\virusglow");
             //rectifierjetCOLORS
-            this.ship_ColorTexture[(int)(1)] =
+            this.ship_ColorTexture[(int)ShipType.BlackGuard] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\rectifierjetCOLORS");
             //rectifierjetGLOW
-            this.ship_GlowTexture[(int)(1)] =
+            this.ship_GlowTexture[(int)ShipType.BlackGuard] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\rectifierjetGLOW");
             //blackguardCOLOR
-            this.pilot_ColorTexture[(int)(1)] =
+            this.pilot_ColorTexture[(int)ShipType.BlackGuard] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\blackguardCOLOR");
             //blackguardGLOW
-            this.pilot_GlowTexture[(int)(1)] =
+            this.pilot_GlowTexture[(int)ShipType.BlackGuard] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\blackguardGLOW");
             //isoLightJetCOLORS
-            this.ship_ColorTexture[(int)(2)] =
+            this.ship_ColorTexture[(int)ShipType.Iso] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\isoLightJetCOLORS");
             //isoLightJetGLOW
-            this.ship_GlowTexture[(int)(2)] =
+            this.ship_GlowTexture[(int)ShipType.Iso] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\isoLightJetGLOW");
 
             //isoCOLORS
-            this.pilot_ColorTexture[(int)(2)] =
+            this.pilot_ColorTexture[(int)ShipType.Iso] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\isoCOLORS");
             //isoGLOW
-            this.pilot_GlowTexture[(int)(2)] =
+            this.pilot_GlowTexture[(int)ShipType.Iso] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\isoGLOW");
             //tronjetCOLORS
-            this.ship_ColorTexture[(int)(3)] =
+            this.ship_ColorTexture[(int)ShipType.Tron] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\tronjetCOLORS");
             //tronjetGLOW
-            this.ship_GlowTexture[(int)(3)] =
+            this.ship_GlowTexture[(int)ShipType.Tron] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\tronjetGLOW");
             //tronCOLORS
-            this.pilot_ColorTexture[(int)(3)] =
+            this.pilot_ColorTexture[(int)ShipType.Tron] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\tronCOLORS");
             //tronGLOW
-            this.pilot_GlowTexture[(int)(3)] =
+            this.pilot_GlowTexture[(int)ShipType.Tron] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\tronGLOW");
 
             //cluJetCOLORS
-            this.ship_ColorTexture[(int)(4)] =
+            this.ship_ColorTexture[(int)ShipType.Clu] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\cluJetCOLORS");
             //cluJetGLOW
-            this.ship_GlowTexture[(int)(4)] =
+            this.ship_GlowTexture[(int)ShipType.Clu] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\cluJetGLOW");
             //cluGLOW
-            this.pilot_ColorTexture[(int)(4)] =
+            this.pilot_ColorTexture[(int)ShipType.Clu] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\cluGLOW");
             //cluGLOW
-            this.pilot_GlowTexture[(int)(4)] =
+            this.pilot_GlowTexture[(int)ShipType.Clu] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\cluGLOW");
 
             //virusBulletColor
-            this.bullet_ColorTexture[(int)(0)] =
+            this.bullet_ColorTexture[(int)ShipType.Virus] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\virusBulletColor");
             //blackGuardBulletColor
-            this.bullet_ColorTexture[(int)(1)] =
+            this.bullet_ColorTexture[(int)ShipType.BlackGuard] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\blackGuardBulletColor");
             //isoBulletColor
-            this.bullet_ColorTexture[(int)(2)] =
+            this.bullet_ColorTexture[(int)ShipType.Iso] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\isoBulletColor");
             //tronSecurityBulletColor
-            this.bullet_ColorTexture[(int)(3)] =
+            this.bullet_ColorTexture[(int)ShipType.Tron] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\tronSecurityBulletColor");
             //cluBulletColor
-            this.bullet_ColorTexture[(int)(4)] =
+            this.bullet_ColorTexture[(int)ShipType.Clu] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\cluBulletColor");
             //dataWraithBulletColor
-            this.bullet_ColorTexture[(int)(5)] =
+            this.bullet_ColorTexture[(int)ShipType.DataWraith] =
             this.mContentManager.Load<Texture2D>("Models\\Player Ships\\textures\\dataWraithBulletColor");
 
             this.mRespawningNotification =
@@ -289,10 +289,10 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             this.tronKillCluSoundInstance =
                 this.tronKillBlackGuardSoundEffect.CreateInstance();
 
-            this.mDeathSoundEffect[(int)(ShipType.Tron)] =
+            this.mDeathSoundEffect[(int)ShipType.Tron] =
                 this.mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\tron7");
-            this.deathSoundInstance[(int)(ShipType.Tron)] =
-                this.mDeathSoundEffect[(int)(ShipType.Tron)].CreateInstance();
+            this.deathSoundInstance[(int)ShipType.Tron] =
+                this.mDeathSoundEffect[(int)ShipType.Tron].CreateInstance();
 
             this.isoKillVirusSoundEffect =
                 this.mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\iso8");
@@ -314,10 +314,10 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             this.isoKillCluSoundInstance =
                 this.isoKillVirusSoundEffect.CreateInstance();
 
-            this.mDeathSoundEffect[(int)(ShipType.Iso)] =
+            this.mDeathSoundEffect[(int)ShipType.Iso] =
                 this.mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\iso7");
-            this.deathSoundInstance[(int)(ShipType.Iso)] =
-                this.mDeathSoundEffect[(int)(ShipType.Iso)].CreateInstance();
+            this.deathSoundInstance[(int)ShipType.Iso] =
+                this.mDeathSoundEffect[(int)ShipType.Iso].CreateInstance();
 
             this.virusKillTronSoundEffect =
                 this.mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\virus5");
@@ -339,10 +339,10 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             this.virusKillCluSoundInstance =
                 this.virusKillTronSoundEffect.CreateInstance();
 
-            this.mDeathSoundEffect[(int)(ShipType.Virus)] =
+            this.mDeathSoundEffect[(int)ShipType.Virus] =
                 this.mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\virus7");
-            this.deathSoundInstance[(int)(ShipType.Virus)] =
-                this.mDeathSoundEffect[(int)(ShipType.Virus)].CreateInstance();
+            this.deathSoundInstance[(int)ShipType.Virus] =
+                this.mDeathSoundEffect[(int)ShipType.Virus].CreateInstance();
 
             this.blackGuardKillVirusSoundEffect =
                 this.mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\blackGuard4");
@@ -364,10 +364,10 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             this.blackGuardKillCluSoundInstance =
                 this.blackGuardKillVirusSoundEffect.CreateInstance();
 
-            this.mDeathSoundEffect[(int)(ShipType.BlackGuard)] =
+            this.mDeathSoundEffect[(int)ShipType.BlackGuard] =
                 this.mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\blackGuard7");
-            this.deathSoundInstance[(int)(ShipType.BlackGuard)] =
-                this.mDeathSoundEffect[(int)(ShipType.BlackGuard)].CreateInstance();
+            this.deathSoundInstance[(int)ShipType.BlackGuard] =
+                this.mDeathSoundEffect[(int)ShipType.BlackGuard].CreateInstance();
 
             this.cluKillVirusSoundEffect =
                 this.mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\clu2");
@@ -389,19 +389,19 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             this.cluKillBlackGuardSoundInstance =
                 this.cluKillBlackGuardSoundEffect.CreateInstance();
 
-            this.mDeathSoundEffect[(int)(ShipType.Clu)] =
+            this.mDeathSoundEffect[(int)ShipType.Clu] =
                 this.mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\clu9");
-            this.deathSoundInstance[(int)(ShipType.Clu)] =
-                this.mDeathSoundEffect[(int)(ShipType.Clu)].CreateInstance();
+            this.deathSoundInstance[(int)ShipType.Clu] =
+                this.mDeathSoundEffect[(int)ShipType.Clu].CreateInstance();
 
 
 
             // Death lines for Virus, Iso and BlackGuard are cut to 30% of their current volume, so
             // 1.0 becomes 0.3. Tron's is set to full volume and Clu's is left as created.
-            this.deathSoundInstance[(int)(ShipType.Virus)].Volume = this.deathSoundInstance[(int)(ShipType.Virus)].Volume * 0.3f;
-            this.deathSoundInstance[(int)(ShipType.Iso)].Volume = this.deathSoundInstance[(int)(ShipType.Iso)].Volume * 0.3f;
-            this.deathSoundInstance[(int)(ShipType.BlackGuard)].Volume = this.deathSoundInstance[(int)(ShipType.BlackGuard)].Volume * 0.3f;
-            this.deathSoundInstance[(int)(ShipType.Tron)].Volume = 1.0f;
+            this.deathSoundInstance[(int)ShipType.Virus].Volume = this.deathSoundInstance[(int)ShipType.Virus].Volume * 0.3f;
+            this.deathSoundInstance[(int)ShipType.Iso].Volume = this.deathSoundInstance[(int)ShipType.Iso].Volume * 0.3f;
+            this.deathSoundInstance[(int)ShipType.BlackGuard].Volume = this.deathSoundInstance[(int)ShipType.BlackGuard].Volume * 0.3f;
+            this.deathSoundInstance[(int)ShipType.Tron].Volume = 1.0f;
             this.tronKillBlackGuardSoundInstance.Volume = 1.0f;
             this.tronKillIsoSoundInstance.Volume = 1.0f;
             this.tronKillVirusSoundInstance.Volume = 1.0f;
@@ -448,9 +448,9 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         /// </summary>
         public Player GetPlayer(PlayerIndex playerIndex)
         {
-            if (this.mLocalPlayers.Count > (int)(playerIndex))
+            if (this.mLocalPlayers.Count > (int)playerIndex)
             {
-                return this.mLocalPlayers[(int)(playerIndex)];
+                return this.mLocalPlayers[(int)playerIndex];
             }
             else
             {
@@ -522,7 +522,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 // The shader needs World separately from WorldViewProjection, and both are rebuilt
                 // for every ship drawn.
                 this.mShipEffect.Parameters["WorldViewProjection"].SetValue(this.mBasicEffect.World * this.mBasicEffect.View * this.mBasicEffect.Projection);
-                this.mShipEffect.CurrentTechnique = this.mShipEffect.Techniques[this.effectNames[(int)(myEffectTechnique)]];
+                this.mShipEffect.CurrentTechnique = this.mShipEffect.Techniques[this.effectNames[(int)myEffectTechnique]];
                 if (this.GetPlayer(playerIndex).GetState() != PlayerStates.PlayingGame_Dead)
                 {
                     this.DrawShipModel(this.GetPlayer(playerIndex).GetShipType(), this.mBasicEffect.World, this.mShipEffect, this.GetPlayer(playerIndex).mShip.GetEnergyTimer(), this.GetPlayer(playerIndex).mShip.GetEnergyActive());
@@ -669,10 +669,10 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         private void DrawShipModel(ShipType playerType, Matrix world, Effect myEffect, float energyAmount, bool energyOn)
         {
             myEffect.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
-            this.mShipEffect.Parameters["ColorTexture"].SetValue(this.ship_ColorTexture[(int)(playerType)]);
-            this.mShipEffect.Parameters["GlowTexture"].SetValue(this.ship_GlowTexture[(int)(playerType)]);
+            this.mShipEffect.Parameters["ColorTexture"].SetValue(this.ship_ColorTexture[(int)playerType]);
+            this.mShipEffect.Parameters["GlowTexture"].SetValue(this.ship_GlowTexture[(int)playerType]);
 
-            Model model = mShip_Model[(int)(playerType)];
+            Model model = mShip_Model[(int)playerType];
 
             // With energy on, the raw value is passed. Otherwise it is scaled down a hundredfold,
             // so 50 becomes 0.5.
@@ -712,8 +712,8 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
             // Switching textures here only affects the next Apply, so the meshes already drawn
             // keep the ship textures.
-            this.mShipEffect.Parameters["ColorTexture"].SetValue(this.pilot_ColorTexture[(int)(playerType)]);
-            this.mShipEffect.Parameters["GlowTexture"].SetValue(this.pilot_GlowTexture[(int)(playerType)]);
+            this.mShipEffect.Parameters["ColorTexture"].SetValue(this.pilot_ColorTexture[(int)playerType]);
+            this.mShipEffect.Parameters["GlowTexture"].SetValue(this.pilot_GlowTexture[(int)playerType]);
 
             if (playerType != ShipType.Clu)
             {
@@ -1297,7 +1297,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         /// </summary>
         protected void PlayKillSoundEffects(ShipType killer, ShipType killed, bool hasKiller)
         {
-            this.deathSoundInstance[(int)(killed)].Play();
+            this.deathSoundInstance[(int)killed].Play();
             if (killed == ShipType.BlackGuard)
             {
                 if (hasKiller)
@@ -1419,7 +1419,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             {
                 if (this.mLocalPlayers[I].GetState() != PlayerStates.MainMenu_WaitForInitalInput)
                 {
-                    Texture2D ourBulletColorTexture = this.bullet_ColorTexture[(int)(this.mLocalPlayers[I].GetShipType())];
+                    Texture2D ourBulletColorTexture = this.bullet_ColorTexture[(int)this.mLocalPlayers[I].GetShipType()];
                     List<Bullet> ourBullets = mLocalPlayers[I].GetBullets();
                     for (int j = 0; j < ourBullets.Count; j++)
                     {

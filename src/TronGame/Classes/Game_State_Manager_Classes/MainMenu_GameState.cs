@@ -141,22 +141,22 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             pressX_TextureNotInverted = mContentManager.Load<Texture2D>("GUI\\PressXNonInverted");
             pressX_TextureInverted = mContentManager.Load<Texture2D>("GUI\\PressXInverted");
 
-            shipStats_Texture[0] = mContentManager.Load<Texture2D>("GUI\\virusStats");
-            shipStats_Texture[1] = mContentManager.Load<Texture2D>("GUI\\blackguardStats");
-            shipStats_Texture[2] = mContentManager.Load<Texture2D>("GUI\\isoStats");
-            shipStats_Texture[3] = mContentManager.Load<Texture2D>("GUI\\tronStats");
-            shipStats_Texture[4] = mContentManager.Load<Texture2D>("GUI\\cluStats");
+            shipStats_Texture[(int)ShipType.Virus] = mContentManager.Load<Texture2D>("GUI\\virusStats");
+            shipStats_Texture[(int)ShipType.BlackGuard] = mContentManager.Load<Texture2D>("GUI\\blackguardStats");
+            shipStats_Texture[(int)ShipType.Iso] = mContentManager.Load<Texture2D>("GUI\\isoStats");
+            shipStats_Texture[(int)ShipType.Tron] = mContentManager.Load<Texture2D>("GUI\\tronStats");
+            shipStats_Texture[(int)ShipType.Clu] = mContentManager.Load<Texture2D>("GUI\\cluStats");
 
             introMenuSong = mContentManager.Load<Song>("Audio\\Music\\MenuIntro");
             menuSong = mContentManager.Load<Song>("Audio\\Music\\MenuRepeat");
             mSongManager.AddSong(introMenuSong, false);
             mSongManager.AddSong(menuSong, true);
 
-            shipSelected_SoundEffect[0] = mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\virus10");
-            shipSelected_SoundEffect[1] = mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\blackGuard3");
-            shipSelected_SoundEffect[2] = mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\iso8");
-            shipSelected_SoundEffect[3] = mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\tron6");
-            shipSelected_SoundEffect[4] = mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\clu4");
+            shipSelected_SoundEffect[(int)ShipType.Virus] = mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\virus10");
+            shipSelected_SoundEffect[(int)ShipType.BlackGuard] = mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\blackGuard3");
+            shipSelected_SoundEffect[(int)ShipType.Iso] = mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\iso8");
+            shipSelected_SoundEffect[(int)ShipType.Tron] = mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\tron6");
+            shipSelected_SoundEffect[(int)ShipType.Clu] = mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\VO\\clu4");
         }
 
         public override void UnloadSpecificContent()
@@ -223,7 +223,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 {
                     // The stats card is drawn at 55% of its width and 35% of its height, against
                     // the top-right corner of the viewport.
-                    mSpriteBatch.Draw(shipStats_Texture[((int)mLocalPlayers[x].GetShipType())], new Rectangle((int)(mLocalPlayers[x].GetViewport().Width - shipStats_Texture[((int)mLocalPlayers[x].GetShipType())].Width * 0.55f), (int)(mLocalPlayers[x].GetViewport().Height * 0f), (int)(shipStats_Texture[((int)mLocalPlayers[x].GetShipType())].Width * 0.55f), (int)(shipStats_Texture[((int)mLocalPlayers[x].GetShipType())].Height * 0.35f)), Color.White);
+                    mSpriteBatch.Draw(shipStats_Texture[(int)mLocalPlayers[x].GetShipType()], new Rectangle((int)(mLocalPlayers[x].GetViewport().Width - shipStats_Texture[(int)mLocalPlayers[x].GetShipType()].Width * 0.55f), (int)(mLocalPlayers[x].GetViewport().Height * 0f), (int)(shipStats_Texture[(int)mLocalPlayers[x].GetShipType()].Width * 0.55f), (int)(shipStats_Texture[(int)mLocalPlayers[x].GetShipType()].Height * 0.35f)), Color.White);
 
 
                 }
@@ -508,7 +508,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                             // The voice cue is indexed by the ship type's numeric value, so the
                             // order of shipSelected_SoundEffect must match the ShipType order used
                             // for shipStats_Texture.
-                            shipSelected_SoundEffect[((int)mLocalPlayers[i].GetShipType())].Play();
+                            shipSelected_SoundEffect[(int)mLocalPlayers[i].GetShipType()].Play();
                         }
                     }
                     else if (inputHandler.GetBTap())

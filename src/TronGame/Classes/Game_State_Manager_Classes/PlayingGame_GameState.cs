@@ -52,14 +52,14 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
         // SOUND RELATIONS
         private SoundEffect lightJetIdle;
-        private SoundEffectInstance[] lightJetIdleInstance = new SoundEffectInstance[4];
+        private SoundEffectInstance[] lightJetIdleInstance = new SoundEffectInstance[NUMBER_OF_LOCAL_PLAYERS_IN_GAME];
         private SoundEffect lightJetExplode;
         private SoundEffect lightJetGunsShoot;
-        private SoundEffectInstance[] lightJetGunsShootInstance = new SoundEffectInstance[4];
+        private SoundEffectInstance[] lightJetGunsShootInstance = new SoundEffectInstance[NUMBER_OF_LOCAL_PLAYERS_IN_GAME];
         private SoundEffect lightJetBoostEmpty;
-        private SoundEffectInstance[] lightJetBoostEmptyInstance = new SoundEffectInstance[4];
+        private SoundEffectInstance[] lightJetBoostEmptyInstance = new SoundEffectInstance[NUMBER_OF_LOCAL_PLAYERS_IN_GAME];
         private SoundEffect lightJetBoostRecharged;
-        private SoundEffectInstance[] lightJetBoostRechargedInstance = new SoundEffectInstance[4];
+        private SoundEffectInstance[] lightJetBoostRechargedInstance = new SoundEffectInstance[NUMBER_OF_LOCAL_PLAYERS_IN_GAME];
         // ENDOF SOUND RELATED
 
         // PARTICLE RELATED
@@ -125,7 +125,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         public override void Update(float deltaTime)
         {
             // Create the elapsed time including the timescale scalar.
-            TimeSpan elapsedTime = new TimeSpan(0, 0, 0, 0, (int)(deltaTime * (15.0f)));
+            TimeSpan elapsedTime = new TimeSpan(0, 0, 0, 0, (int)(deltaTime * 15.0f));
             // One Update advances the match clock by deltaTime * 15 milliseconds, truncated to
             // whole milliseconds. With deltaTime 16 that is 240 ms, or 2,400,000 ticks. Against
             // the four-minute limit of 2,400,000,000 ticks, the match then ends after 1,000
@@ -261,7 +261,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 // is set up, then set back to the in-game player count.
                 SetupViewports(1);
                 //Stop All Sounds
-                for (int i = 0; i < 4; ++i)
+                for (int i = 0; i < NUMBER_OF_LOCAL_PLAYERS_IN_GAME; ++i)
                 {
                     lightJetIdleInstance[i].Stop();
                     lightJetGunsShootInstance[i].Stop();
@@ -299,7 +299,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                     List<Bullet> tempBulletVector = mLocalPlayers[j].GetBullets();
                     for (int k = 0; k < tempBulletVector.Count; ++k)
                     {
-                        if (mCollisionManager.PlayerBulletCollisionCheck(playerReference, mBulletModel, (Bullet)(tempBulletVector[k])))
+                        if (mCollisionManager.PlayerBulletCollisionCheck(playerReference, mBulletModel, tempBulletVector[k]))
                         {
                             // The bullet is removed from the shooter's own list. Stepping k back
                             // keeps the next bullet from being skipped after the shift.
@@ -383,10 +383,10 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
             // The horizontal then vertical blur steps sample one texel apart. At a width of 1280
             // the horizontal step is 1/1280, about 0.00078.
-            SetBlurEffectParameters(1.0f / (float)renderTarget1.Width, 0);
+            SetBlurEffectParameters(1.0f / renderTarget1.Width, 0);
             DrawFullscreenQuad(glowRenderTarget, renderTarget2, mGaussianBlurEffect, IntermediateBuffer.BlurredHorizontally);
 
-            SetBlurEffectParameters(0, 1.0f / (float)renderTarget1.Height);
+            SetBlurEffectParameters(0, 1.0f / renderTarget1.Height);
             DrawFullscreenQuad(renderTarget2, renderTarget1, mGaussianBlurEffect, IntermediateBuffer.BlurredBothWays);
 
 
@@ -456,10 +456,10 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                     DrawPlayerViewport(mLocalPlayers[_playerNumber].GetPlayerIndex(), EffectTechniques.Glow);
                     DrawPlayerViewportCity(mLocalPlayers[_playerNumber].GetPlayerIndex(), EffectTechniques.Glow);
 
-                    SetBlurEffectParameters(1.0f / (float)renderTarget1.Width, 0);
+                    SetBlurEffectParameters(1.0f / renderTarget1.Width, 0);
                     DrawFullscreenQuad(renderTarget1, renderTarget2, mGaussianBlurEffect, IntermediateBuffer.BlurredHorizontally);
 
-                    SetBlurEffectParameters(0, 1.0f / (float)renderTarget1.Height);
+                    SetBlurEffectParameters(0, 1.0f / renderTarget1.Height);
                     DrawFullscreenQuad(renderTarget2, renderTarget1, mGaussianBlurEffect, IntermediateBuffer.BlurredBothWays);
 
                     mGraphics.GraphicsDevice.SetRenderTarget(glowRenderTarget);
@@ -574,11 +574,11 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 {
                     //Draw the HUD
                     // Health Bar
-                    float healthPercentage = (float)(playerReference.mShip.GetHealth()) / (float)(playerReference.mShip.GetMaxHealth());
+                    float healthPercentage = (float)playerReference.mShip.GetHealth() / playerReference.mShip.GetMaxHealth();
                     // Bar width is 10/scalar plus health fraction * viewport width * 0.3, so a full
                     // bar ends near 0.955 of the width. At a width of 640, half health and scalar
                     // 1, that is 10 + 96 = 106 pixels.
-                    mSpriteBatch.Draw(bullet_ColorTexture[(int)(playerReference.GetShipType())], new Rectangle((int)(viewportWidth * 0.655f), (int)(viewportHeight * 0.95f), (int)(10.0f / scalarAmount + healthPercentage * viewportWidth * 0.3), (int)(20.0f / scalarAmount)), Color.White);
+                    mSpriteBatch.Draw(bullet_ColorTexture[(int)playerReference.GetShipType()], new Rectangle((int)(viewportWidth * 0.655f), (int)(viewportHeight * 0.95f), (int)(10.0f / scalarAmount + healthPercentage * viewportWidth * 0.3), (int)(20.0f / scalarAmount)), Color.White);
 
                     // Health Shell.
                     mSpriteBatch.Draw(mHealthShellTexture, new Rectangle(0, 0, (int)viewportWidth, (int)viewportHeight), Color.White);
@@ -619,7 +619,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                     uint respawnCounter = playerReference.GetRespawnTimer();
                     // The counter is divided by 10 and truncated: 57 shows "Respawn in 5...", and
                     // anything below 10 shows 0.
-                    String timeTillRespawn = "Respawn in " + ((int)((float)respawnCounter / 10.0f)) + "...";
+                    String timeTillRespawn = "Respawn in " + (int)(respawnCounter / 10.0f) + "...";
 
                     // Respawn Timer
                     mSpriteBatch.DrawString(mTronFont, timeTillRespawn, new Vector2((viewportWidth * 0.45f), viewportHeight * 0.45f), Color.White, 0.0f, new Vector2(0.0f, 0.0f), 1.9f / scalarAmount, SpriteEffects.None, 0.0f);
@@ -1381,7 +1381,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             lightJetBoostEmpty = mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\Ship Effects\\BoostEmpty");
             lightJetBoostRecharged = mContentManager.Load<SoundEffect>("Audio\\Sound Effects\\Ship Effects\\BoostReady");
 
-            for (uint x = 0; x < 4; ++x)
+            for (uint x = 0; x < NUMBER_OF_LOCAL_PLAYERS_IN_GAME; ++x)
             {
                 lightJetIdleInstance[x] = lightJetIdle.CreateInstance();
                 lightJetIdleInstance[x].IsLooped = true;
@@ -1402,29 +1402,29 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
             // Slots are indexed by ship type. Only four ship types get systems, so the fifth slot
             // of each array stays null.
-            mImplode_ParticleSystem[(int)(ShipType.Virus)] = new ImplodeParticleSystemVirus(mGame, mContentManager);
-            mGame.Components.Add(mImplode_ParticleSystem[(int)(ShipType.Virus)]);
+            mImplode_ParticleSystem[(int)ShipType.Virus] = new ImplodeParticleSystemVirus(mGame, mContentManager);
+            mGame.Components.Add(mImplode_ParticleSystem[(int)ShipType.Virus]);
 
-            mImplode_ParticleSystem[(int)(ShipType.Iso)] = new ImplodeParticleSystemIso(mGame, mContentManager);
-            mGame.Components.Add(mImplode_ParticleSystem[(int)(ShipType.Iso)]);
+            mImplode_ParticleSystem[(int)ShipType.Iso] = new ImplodeParticleSystemIso(mGame, mContentManager);
+            mGame.Components.Add(mImplode_ParticleSystem[(int)ShipType.Iso]);
 
-            mImplode_ParticleSystem[(int)(ShipType.BlackGuard)] = new ImplodeParticleSystemBlackGuard(mGame, mContentManager);
-            mGame.Components.Add(mImplode_ParticleSystem[(int)(ShipType.BlackGuard)]);
+            mImplode_ParticleSystem[(int)ShipType.BlackGuard] = new ImplodeParticleSystemBlackGuard(mGame, mContentManager);
+            mGame.Components.Add(mImplode_ParticleSystem[(int)ShipType.BlackGuard]);
 
-            mImplode_ParticleSystem[(int)(ShipType.Tron)] = new ImplodeParticleSystemTron(mGame, mContentManager);
-            mGame.Components.Add(mImplode_ParticleSystem[(int)(ShipType.Tron)]);
+            mImplode_ParticleSystem[(int)ShipType.Tron] = new ImplodeParticleSystemTron(mGame, mContentManager);
+            mGame.Components.Add(mImplode_ParticleSystem[(int)ShipType.Tron]);
 
-            mExplode_ParticleSystem[(int)(ShipType.Virus)] = new ExplosionVirusParticleSystem(mGame, mContentManager);
-            mGame.Components.Add(mExplode_ParticleSystem[(int)(ShipType.Virus)]);
+            mExplode_ParticleSystem[(int)ShipType.Virus] = new ExplosionVirusParticleSystem(mGame, mContentManager);
+            mGame.Components.Add(mExplode_ParticleSystem[(int)ShipType.Virus]);
 
-            mExplode_ParticleSystem[(int)(ShipType.Iso)] = new ExplosionIsoParticleSystem(mGame, mContentManager);
-            mGame.Components.Add(mExplode_ParticleSystem[(int)(ShipType.Iso)]);
+            mExplode_ParticleSystem[(int)ShipType.Iso] = new ExplosionIsoParticleSystem(mGame, mContentManager);
+            mGame.Components.Add(mExplode_ParticleSystem[(int)ShipType.Iso]);
 
-            mExplode_ParticleSystem[(int)(ShipType.BlackGuard)] = new ExplosionBlackGuardParticleSystem(mGame, mContentManager);
-            mGame.Components.Add(mExplode_ParticleSystem[(int)(ShipType.BlackGuard)]);
+            mExplode_ParticleSystem[(int)ShipType.BlackGuard] = new ExplosionBlackGuardParticleSystem(mGame, mContentManager);
+            mGame.Components.Add(mExplode_ParticleSystem[(int)ShipType.BlackGuard]);
 
-            mExplode_ParticleSystem[(int)(ShipType.Tron)] = new ExplosionTronParticleSystem(mGame, mContentManager);
-            mGame.Components.Add(mExplode_ParticleSystem[(int)(ShipType.Tron)]);
+            mExplode_ParticleSystem[(int)ShipType.Tron] = new ExplosionTronParticleSystem(mGame, mContentManager);
+            mGame.Components.Add(mExplode_ParticleSystem[(int)ShipType.Tron]);
 
             // Load the different city effect
             mCityEffect = mContentManager.Load<Effect>("Custom Effects\\CityEffect");
@@ -1629,8 +1629,8 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             // systems for its ship type.
             mDerezzSystems.Add(new Particle3DSample.Derezz(
                                     shockWaveParticleSystem,
-                                    mImplode_ParticleSystem[(int)(playerReference.GetShipType())],
-                                    mExplode_ParticleSystem[(int)(playerReference.GetShipType())],
+                                    mImplode_ParticleSystem[(int)playerReference.GetShipType()],
+                                    mExplode_ParticleSystem[(int)playerReference.GetShipType()],
                                     playerReference.GetPosition() + (5.0f * playerReference.GetOrientationMatrix().Backward)));
         }
         // **************ENDOF PARTICLE SYSTEMS RELATED ***************//

@@ -79,7 +79,7 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
                 playerMovementAmount *= 0.04f;
                 mVelocity += playerMovementAmount;
             }
-            mVelocity *= 0.9f;
+            mVelocity *= mFriction;
 
 
             Vector3 upVector = mOrientation.Up;
