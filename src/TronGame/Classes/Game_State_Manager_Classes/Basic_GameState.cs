@@ -475,7 +475,6 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
         public void DrawPlayerViewport(PlayerIndex playerIndex, Basic_GameState.EffectTechniques myEffectTechnique)
         {
-            Model tempModel = this.mShip_Model[(int)(GetPlayer(playerIndex).GetShipType())];
             Player playerRef = this.GetPlayer(playerIndex);
 
             if (playerRef != null)
@@ -489,9 +488,6 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
                 Camera tempCameraRef = playerRef.GetCamera();
 
-                Matrix[] transforms = new Matrix[tempModel.Bones.Count];
-                tempModel.CopyAbsoluteBoneTransformsTo(transforms);
-
                 this.mBasicEffect.Projection = tempCameraRef.mProjectionMatrix;
                 this.mRibbonEffect.Projection = tempCameraRef.mProjectionMatrix;
 
@@ -504,8 +500,6 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 }
                 else
                 {
-                    Matrix worldMatrix = playerRef.GetOrientationMatrix();
-                    Matrix translationOffset = Matrix.CreateTranslation(worldMatrix.Backward * 20.0f);
                     // The camera looks 20 units ahead along the ship's forward axis and takes the
                     // ship's up vector, so the view rolls and pitches with the ship.
                     tempCameraRef.mViewMatrix = Matrix.CreateLookAt(tempCameraRef.mPosition, tempCameraRef.mPosition + (playerRef.GetOrientationMatrix().Forward * 20.0f), playerRef.GetOrientationMatrix().Up);
@@ -969,12 +963,6 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             // picked up.
             this.mFullWindowViewport = this.mGraphics.GraphicsDevice.Viewport;
 
-            RasterizerState tempRasteriState = new RasterizerState();
-
-            DepthStencilState tempDepthStencilState = new DepthStencilState();
-            tempDepthStencilState.DepthBufferEnable = true;
-            tempDepthStencilState.DepthBufferWriteEnable = true;
-
             this.mBasicEffect = new BasicEffect(mGraphics.GraphicsDevice);
             this.mBasicEffect.TextureEnabled = true;
             this.mBasicEffect.EnableDefaultLighting();
@@ -1084,8 +1072,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         /// </summary>
         public void SpawnPlayers()
         {
-            List<SpawnPoint> spawnPoints = new List<SpawnPoint>();
-            spawnPoints = this.mStage.GetSpawnPoints();
+            List<SpawnPoint> spawnPoints = this.mStage.GetSpawnPoints();
             int randomNumber = 0;
             List<int> usedSpawnPoints = new List<int>();
             for (int I = 0; I < this.mLocalPlayers.Count; I++)
@@ -1130,8 +1117,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
         public void RespawnPlayer(Player playerReference)
         {
-            List<SpawnPoint> spawnPoints = new List<SpawnPoint>();
-            spawnPoints = this.mStage.GetSpawnPoints();
+            List<SpawnPoint> spawnPoints = this.mStage.GetSpawnPoints();
             int randomNumber = this.mRandomSpawnPoint.Next(spawnPoints.Count - 1);
             int safeGuardCounter = 0;
             // This rerolls at most 10 times to avoid a point touching any trail. After that, the

@@ -214,7 +214,6 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
                                 mLocalPlayers[i].ResetRespawnTimer();
                                 PlayKillSoundEffects(ShipType.Iso, mLocalPlayers[i].GetShipType(), false);
-                                Vector3 distance = mLocalPlayers[i].GetPosition() - closestPoint;
                                 mLocalPlayers[i].mShip.IncreaseVelocity(triangleNormal * 10.0f);
                                
                                 // A skyDome hit still kills the player and counts a death above.
@@ -379,8 +378,6 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 }
             }
 
-            Viewport restoreVP = mGraphics.GraphicsDevice.Viewport;
-
             // The horizontal then vertical blur steps sample one texel apart. At a width of 1280
             // the horizontal step is 1/1280, about 0.00078.
             SetBlurEffectParameters(1.0f / renderTarget1.Width, 0);
@@ -485,11 +482,8 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             // can read the scene while glowRenderTarget is the drawn texture.
             mGraphics.GraphicsDevice.Textures[1] = sceneRenderTarget;
 
-            Viewport restoreVP = mGraphics.GraphicsDevice.Viewport;
-
-            Rectangle temp = new Rectangle(0, 0, mGraphics.GraphicsDevice.Viewport.Width, mGraphics.GraphicsDevice.Viewport.Height);
             // The combine is drawn at the current back-buffer viewport size.
-            DrawFullscreenQuad(glowRenderTarget, temp.Width, temp.Height, mBloomCombineEffect, IntermediateBuffer.FinalResult);
+            DrawFullscreenQuad(glowRenderTarget, mGraphics.GraphicsDevice.Viewport.Width, mGraphics.GraphicsDevice.Viewport.Height, mBloomCombineEffect, IntermediateBuffer.FinalResult);
 
             for (int j = 0; j < NUMBER_OF_LOCAL_PLAYERS_IN_GAME; ++j)
             {
@@ -779,17 +773,6 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
                 foreach (ModelMesh mesh in mEnvironmentModel.Meshes)
                 {
-                    BoundingFrustum tempBoundingFrustum = new BoundingFrustum(myPlayer.GetCamera().mViewMatrix * myPlayer.GetCamera().mProjectionMatrix);
-
-                    // A model-space point (1, 2, 3) on an identity bone ends up at (8, -84, 24).
-                    Matrix environmentMatrix = environmentTransforms[mesh.ParentBone.Index] * Matrix.CreateScale(8.0f) * Matrix.CreateTranslation(new Vector3(0.0f, -100.0f, 0.0f));
-
-                    BoundingSphere bs = mesh.BoundingSphere;
-                    // get the bounding sphere radius.
-                    bs.Radius *= 8.0f;
-                    // get the translated center of the bounding sphere.
-                    bs.Center = bs.Center * (environmentTransforms[mesh.ParentBone.Index] * Matrix.CreateScale(8.0f) * Matrix.CreateTranslation(new Vector3(0.0f, -100.0f, 0.0f))).Translation;
-
                     // Called even in the glow pass, because it also binds the mesh's glow texture
                     // and updates previousModelMeshName.
                     int ShaderMode = SetUpCityShaderMode(mesh.Name);
@@ -850,8 +833,6 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                                 // 0, 0) moves it by (5, 0, 0).
                                 mCityEffect.Parameters["WorldViewProjection"].SetValue(Matrix.CreateScale(3.0f) * Matrix.CreateTranslation((myPlayer.GetPosition() / 100.0f)) * environmentTransforms[mesh.ParentBone.Index] * worldMatrix * myPlayer.GetCamera().mViewMatrix * myPlayer.GetCamera().mProjectionMatrix);
                             }
-
-                            VertexElement[] vertexElements = part.VertexBuffer.VertexDeclaration.GetVertexElements();
 
                             // Set up vertex streams to be drawn.
                             mGraphics.GraphicsDevice.SetVertexBuffer(part.VertexBuffer);

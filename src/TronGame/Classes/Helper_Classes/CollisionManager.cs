@@ -26,7 +26,6 @@ namespace TronGame.Classes.Helper_Classes
         /// </summary>
         public bool PlayerRibbonCollisionCheck(Player playerReference, RibbonSegment ribbonSegment)
         {
-            bool Collision = false;
             // The shared ship sphere is moved here, so its centre always reflects the last checked
             // player.
             mShipBoundingSphere.Center = playerReference.GetPosition();
@@ -67,7 +66,7 @@ namespace TronGame.Classes.Helper_Classes
                 }
             }
 
-            return Collision;
+            return false;
         }
         /// <summary>
         /// Same test as the ship check, but for an arbitrary point, with a broad-phase sphere twice
@@ -75,8 +74,6 @@ namespace TronGame.Classes.Helper_Classes
         /// </summary>
         public bool LocationRibbonCollisionCheck(Vector3 location, RibbonSegment ribbonSegment)
         {
-            bool Collision = false;
-
             BoundingSphere locationSphere = new BoundingSphere();
             locationSphere.Center = location;
             // Depends on SetShipBoundingVolumes having set the radius; before that it is zero.
@@ -113,7 +110,7 @@ namespace TronGame.Classes.Helper_Classes
                 }
             }
 
-            return Collision;
+            return false;
         }
 
         /// <summary>
@@ -130,7 +127,6 @@ namespace TronGame.Classes.Helper_Classes
                                                 )
         {
             triangleNormal = new Vector3(0, 0, 0); //<= reset normal
-            bool Collision = false; //<= initial state
 
             // The ship's vertices are placed in the world as the jet is drawn.
             Matrix shipWorld = Matrix.CreateScale(.05f) * Matrix.CreateFromYawPitchRoll(MathHelper.ToRadians(180), 0f, 0f) * playerShipMatrix * Matrix.CreateTranslation(playerReference.GetPosition());
@@ -149,12 +145,7 @@ namespace TronGame.Classes.Helper_Classes
                 //bounding sphere for player ship (original size will be enlarged)
                 mShipBoundingSphere.Center = playerReference.GetPosition();
 
-                //bounding sphere for mesh (original size will be enlarged)
-                BoundingSphere environmentSphere = mesh.BoundingSphere;
-                // environmentSphere is computed but never used as a filter, so every triangle of
-                // every mesh is tested.
-                environmentSphere.Center = meshTransforms.Translation;
-                environmentSphere.Radius = environmentSphere.Radius * 8;
+                // No sphere filters the meshes here, so every triangle of every mesh is tested.
 
                 //Go through the mesh`s meshparts 
                 foreach (ModelMeshPart meshpart in mesh.MeshParts)
@@ -192,19 +183,6 @@ namespace TronGame.Classes.Helper_Classes
                             Vector3 v2 = environmentVertices[(int)environmentIndices[i].Y];//where triangle list in world starts y
                             Vector3 v3 = environmentVertices[(int)environmentIndices[i].Z];//where triangle list in world starts z
 
-                            //transform to world space (translate to world origin)
-                            Vector3 p1 = (playerShipMatrix * Matrix.CreateTranslation(v1)).Translation;
-                            Vector3 p2 = (playerShipMatrix * Matrix.CreateTranslation(v2)).Translation;
-                            Vector3 p3 = (playerShipMatrix * Matrix.CreateTranslation(v3)).Translation;
-                            //<= Reminder: i test a player centered/world origin center ship for collision
-
-                            /*** Create boundingBox ****/
-                            AABB boundingBox;
-                            // The ship box is scaled by .021 and moved to the ship position; this
-                            // box is built but not used below.
-                            boundingBox.max = (mShipBoundingBox.Max * .021f) + Matrix.CreateTranslation(playerReference.GetPosition()).Translation;
-                            boundingBox.min = (mShipBoundingBox.Min * .021f) + Matrix.CreateTranslation(playerReference.GetPosition()).Translation;
-
 
                             //compute the triangle`s planar normal
                             Vector3 a = environmentVertices[(int)environmentIndices[i].X] - environmentVertices[(int)environmentIndices[i].Y];
@@ -237,7 +215,7 @@ namespace TronGame.Classes.Helper_Classes
                     }
                 }
             }
-            return Collision;//no collison
+            return false;//no collison
         }
 
         /// <summary>
@@ -251,11 +229,9 @@ namespace TronGame.Classes.Helper_Classes
             //bounding sphere for ship
             mShipBoundingSphere.Center = playerReference.GetPosition();
 
-            // A copy is taken, so changing its centre and radius leaves the shared field alone;
-            // the factor 1 keeps the radius as is.
+            // A copy is taken, so changing its centre leaves the shared field alone.
             BoundingSphere shipBoundingSphere = mShipBoundingSphere;
             shipBoundingSphere.Center = playerReference.GetPosition();
-            shipBoundingSphere.Radius = shipBoundingSphere.Radius * 1;
 
             //bounding volume for bullet
             BoundingSphere bulletSphere = bulletModel.Meshes[0].BoundingSphere;
@@ -514,8 +490,6 @@ namespace TronGame.Classes.Helper_Classes
 
 
             //test Axis A01
-            Vector3 a01 = new Vector3(0, -f1.Z, f1.Y);
-
             p0 = -v0.Y * f1.Z + v0.Z * f1.Y;
             p2 = v1.Y * f1.Z + v1.Z * f1.Z;
             r = e1 * Math.Abs(f1.Z) + e2 * Math.Abs(f1.Y);
@@ -528,8 +502,6 @@ namespace TronGame.Classes.Helper_Classes
 
 
             //test Axis A02
-            Vector3 a02 = new Vector3(0, -f2.Z, f2.Y);
-
             p0 = v0.Y * v2.Z - v0.Z * v2.Y;
             p2 = -v1.Y * f2.Z + v1.Z * f2.Y;
             r = e1 * Math.Abs(f2.Z) + e2 * Math.Abs(f2.Y);
@@ -542,8 +514,6 @@ namespace TronGame.Classes.Helper_Classes
 
 
             //test Axis A10
-            Vector3 a10 = new Vector3(f0.Z, 0, -f0.X);
-
             p0 = v0.X * v1.Z - v0.Z * v1.X;
             p2 = v2.X * f0.Z - v2.Z * f0.X;
             r = e0 * Math.Abs(f0.Z) + e2 * Math.Abs(f0.X);
@@ -556,8 +526,6 @@ namespace TronGame.Classes.Helper_Classes
 
 
             //test Axis A11
-            Vector3 a11 = new Vector3(f1.Z, 0, -f1.X);
-
             p0 = v0.X * f1.Z - v0.Z * f1.X;
             p2 = v2.X * v1.Z + v2.Z * v1.X;
             r = e0 * Math.Abs(f1.Z) + e2 * Math.Abs(-f1.X);
@@ -569,8 +537,6 @@ namespace TronGame.Classes.Helper_Classes
 
 
             //test Axis A12
-            Vector3 a12 = new Vector3(f2.Z, 0, -f2.X);
-
             p0 = -v0.X * v2.Z + v0.Z * v2.X;
             p2 = v1.X * f2.Z + v1.Z * -f2.X;
             r = e0 * Math.Abs(f2.Z) + e2 * Math.Abs(-f2.X);
@@ -581,8 +547,6 @@ namespace TronGame.Classes.Helper_Classes
             }
 
             //test Axis A20
-            Vector3 a20 = new Vector3(-f0.Y, f0.X, 0);
-
             p0 = -v0.X * v1.Y + v0.Y * v1.X;
             p2 = v2.X * -f0.Y + v2.Y * f0.X;
             r = e0 * Math.Abs(f0.Y) + e1 * Math.Abs(f0.X);
@@ -594,8 +558,6 @@ namespace TronGame.Classes.Helper_Classes
 
 
             //test Axis A21
-            Vector3 a21 = new Vector3(-f1.Y, f1.X, 0);
-
             p0 = v0.X * -f1.Y + v0.Y * f1.X;
             p2 = v2.X * v1.Y + -v2.Y * v1.X;
             r = e0 * Math.Abs(f1.Y) + e1 * Math.Abs(f1.X);
@@ -606,8 +568,6 @@ namespace TronGame.Classes.Helper_Classes
             }
 
             //test Axis A22
-            Vector3 a22 = new Vector3(-f2.Y, f2.X, 0);
-
             p0 = v0.X * v2.Y + -v0.Y * v2.X;
             p2 = v1.X * -f2.Y + v1.Y * f2.X;
             r = e0 * Math.Abs(f2.Y) + e1 * Math.Abs(f2.X);
@@ -697,17 +657,10 @@ namespace TronGame.Classes.Helper_Classes
             mShipBoundingSphere = shipModel.Meshes[0].BoundingSphere;
             mShipBoundingSphere.Radius *= .05f;
 
-            List<Vector3> vertexIndicies = new List<Vector3>();
-            List<Vector3> vertices = new List<Vector3>();
-
             Matrix modelTransforms = Matrix.Identity;
 
-            // The new lists are allocated fresh, so the Clear calls below change nothing.
             trianglesShip = new List<Vector3>();
             verticesShip = new List<Vector3>();
-
-            trianglesShip.Clear();
-            verticesShip.Clear();
 
 
             ExtractModelMeshPartData(

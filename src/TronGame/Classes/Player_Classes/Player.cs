@@ -72,7 +72,7 @@ namespace TronGame.Classes.Player_Classes
             mCamera.mProjectionMatrix = Matrix.CreatePerspectiveFieldOfView(
                                                 MathHelper.ToRadians(60.0f),
                                                 1.0f,
-                                                0.1f, 16000.0f); ;
+                                                0.1f, 16000.0f);
             mCamera.mViewMatrix = Matrix.CreateLookAt(mCamera.mPosition, mShip.GetPosition(), new Vector3(0, 1, 0));
             // Must stay after mInputHandler is created, because ResetPlayer reads the player index
             // from it.

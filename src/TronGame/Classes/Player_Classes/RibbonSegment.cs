@@ -58,16 +58,6 @@ namespace TronGame.Classes.Player_Classes
 
             // Ring vertices are always stored in the order TR, BR, TL, BL, and every triangle
             // index relies on that order.
-            int baseIndex = mListOfVertices.Count;
-
-            int TRIndex = baseIndex;
-            int BRIndex = baseIndex + 1;
-            int TLIndex = baseIndex + 2;
-            int BLIndex = baseIndex + 3;
-
-            // These two triangles are built but never added to mListOfTriangles.
-            Vector3 firstTriangle = new Vector3(TRIndex, BRIndex, BLIndex);
-            Vector3 secondTriangle = new Vector3(TRIndex, TLIndex, BLIndex);
             mListOfVertices.Add(TR);
             mListOfVertices.Add(BR);
             mListOfVertices.Add(TL);

@@ -71,9 +71,7 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
             // Friction is applied both before and after thrust, so velocity decays by 0.81 per
             // frame and the top speed is set by thrust.
             mVelocity *= mFriction;
-            Vector3 playerMovementAmount = new Vector3(0, 0, 0);
-            Vector3 forwardMovement = mOrientation.Forward * mThrustAmount;
-            playerMovementAmount = forwardMovement;
+            Vector3 playerMovementAmount = mOrientation.Forward * mThrustAmount;
             if (playerMovementAmount.Length() > 0.0f)
             {
                 playerMovementAmount *= 0.04f;
@@ -99,30 +97,12 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
         {
             UpdateEnergy(deltaTime, myActions);
 
-         
-
-            Vector3 normalizedVelocity = mVelocity;
-            normalizedVelocity.Normalize();
-
-            Vector3 forawrdNormal = mOrientation.Forward;
-            forawrdNormal.Normalize();
-            Vector3 rotationAxis;
-            rotationAxis = Vector3.Cross(normalizedVelocity, forawrdNormal);
             Matrix rotation = Matrix.Identity;
             // Pitch is negated so that positive input turns the nose according to the game's
             // control convention.
             rotation *= Matrix.CreateFromAxisAngle(mOrientation.Right, -1 * (myActions.mIncreasePitch * mPitchScale) * deltaTime);
             rotation *= Matrix.CreateFromAxisAngle(mOrientation.Up, myActions.mIncreaseYaw * mYawScale * deltaTime);
             rotation *= Matrix.CreateFromAxisAngle(mOrientation.Forward, myActions.mIncreaseRoll * mRollScale * deltaTime);
-
-            Vector3 upNormal = mOrientation.Up;
-            Vector3 normUp = Matrix.Identity.Up;
-            float dotUp = Vector3.Dot(normUp, upNormal);
-            Vector3 rotationAxisUp = Vector3.Cross(normUp, upNormal);
-            if (dotUp != 1)
-            {
-                double angleUp = Math.Acos(dotUp);
-            }
             mOrientation *= rotation;
         }
         public void IncreaseOrientation(Matrix increaseAmount)
@@ -210,11 +190,10 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
                 }
                 else
                 {
-                    Bullet newBullet1 = new Bullet();
-                    newBullet1.SetVelocity(velocityToSet);
-                    newBullet1.SetPosition(mPosition + mOrientation.Forward * 2 + mOrientation.Left * 1.2f);
-                    newBullet1.SetLifeTime(100);
-                    mBullets.Add(newBullet1);
+                    newBullet.SetVelocity(velocityToSet);
+                    newBullet.SetPosition(mPosition + mOrientation.Forward * 2 + mOrientation.Left * 1.2f);
+                    newBullet.SetLifeTime(100);
+                    mBullets.Add(newBullet);
                     mLeftGun = false;
                 }
 
