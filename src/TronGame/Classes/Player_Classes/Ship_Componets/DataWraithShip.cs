@@ -6,7 +6,7 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
     /// brake and boost cost no energy, so both can be held indefinitely.
     /// </summary>
     class DataWraithShip : Ship
-  {
+    {
         //Contructor/////////////////////////////////////////////////////
         public DataWraithShip(PlayerIndex newPlayerIndex):base()
         {
@@ -22,8 +22,8 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
             mBrakeEnergyUsage = 0;
             mBoostEnergyUsage = 0.0f;
             mMaxHealth = 300;
-            // The ribbon's cross-section is square, 40.5 units on each side.
+            // The ribbon's cross-section is square, 40.5 units each way from its centre line.
             mRibbonGenerator.SetSize(new Vector2(40.5f, 40.5f));
         }
-  }
+    }
 }

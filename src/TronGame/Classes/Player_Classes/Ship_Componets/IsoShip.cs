@@ -15,24 +15,22 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
     {
         public IsoShip(PlayerIndex newPlayerIndex)
         {
-            {
-                mPlayerType = ShipType.Iso;
+            mPlayerType = ShipType.Iso;
 
-                mRibbonGenerator = new RibbonGenerator(newPlayerIndex);
-                mRibbonGenerator.SetPlayerType(ShipType.Iso);
+            mRibbonGenerator = new RibbonGenerator(newPlayerIndex);
+            mRibbonGenerator.SetPlayerType(ShipType.Iso);
 
-                mMovementSpeed = 3.6f;
-                mYawScale = 0.08f;
-                mPitchScale = 0.09f;
-                mRollScale = 0.075f;
-                mBoostScale = 3.0f;
-                mBrakeScale = 1.0f;
+            mMovementSpeed = 3.6f;
+            mYawScale = 0.08f;
+            mPitchScale = 0.09f;
+            mRollScale = 0.075f;
+            mBoostScale = 3.0f;
+            mBrakeScale = 1.0f;
 
-                mBrakeEnergyUsage = 9.0f;
-                mBoostEnergyUsage = 6.0f;
+            mBrakeEnergyUsage = 9.0f;
+            mBoostEnergyUsage = 6.0f;
 
-                mMaxHealth = 4;
-            }
+            mMaxHealth = 4;
         }
     }
 }

@@ -15,24 +15,22 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
     {
         public TronShip(PlayerIndex newPlayerIndex)
         {
-            {
-                mPlayerType = ShipType.Tron;
+            mPlayerType = ShipType.Tron;
 
-                mRibbonGenerator = new RibbonGenerator(newPlayerIndex);
-                mRibbonGenerator.SetPlayerType(ShipType.Tron);
+            mRibbonGenerator = new RibbonGenerator(newPlayerIndex);
+            mRibbonGenerator.SetPlayerType(ShipType.Tron);
 
-                mMovementSpeed = 2.8f;
-                mYawScale = 0.055f;
-                mPitchScale = 0.075f;
-                mRollScale = 0.04f;
-                mBoostScale = 3.0f;
-                mBrakeScale = 1.0f;
+            mMovementSpeed = 2.8f;
+            mYawScale = 0.055f;
+            mPitchScale = 0.075f;
+            mRollScale = 0.04f;
+            mBoostScale = 3.0f;
+            mBrakeScale = 1.0f;
 
-                mBrakeEnergyUsage = 1.0f;
-                mBoostEnergyUsage = 0.5f;
+            mBrakeEnergyUsage = 1.0f;
+            mBoostEnergyUsage = 0.5f;
 
-                mMaxHealth = 8;
-            }
+            mMaxHealth = 8;
         }
     }
 }

@@ -15,24 +15,22 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
     {
         public VirusShip(PlayerIndex newPlayerIndex)
         {
-            {
-                mPlayerType = ShipType.Virus;
+            mPlayerType = ShipType.Virus;
 
-                mRibbonGenerator = new RibbonGenerator(newPlayerIndex);
-                mRibbonGenerator.SetPlayerType(ShipType.Virus);
+            mRibbonGenerator = new RibbonGenerator(newPlayerIndex);
+            mRibbonGenerator.SetPlayerType(ShipType.Virus);
 
-                mMovementSpeed = 2.3f;
-                mYawScale = 0.04f;
-                mPitchScale = 0.05f;
-                mRollScale = 0.04f;
-                mBoostScale = 5.0f;
-                mBrakeScale = 1.0f;
+            mMovementSpeed = 2.3f;
+            mYawScale = 0.04f;
+            mPitchScale = 0.05f;
+            mRollScale = 0.04f;
+            mBoostScale = 5.0f;
+            mBrakeScale = 1.0f;
 
-                mBrakeEnergyUsage = 1.0f;
-                mBoostEnergyUsage = 0.5f;
+            mBrakeEnergyUsage = 1.0f;
+            mBoostEnergyUsage = 0.5f;
 
-                mMaxHealth = 10;
-            }
+            mMaxHealth = 10;
         }
     }
 }
