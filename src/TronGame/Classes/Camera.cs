@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework.Input;
 namespace TronGame.Classes
 {
     /// <summary>
-    /// Holds view state only. No logic is shown.
+    /// Holds a player's view state; Player and the game states move it.
     /// </summary>
     public class Camera
     {

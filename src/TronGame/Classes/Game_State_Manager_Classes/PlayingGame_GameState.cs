@@ -127,8 +127,8 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             // Create the elapsed time including the timescale scalar.
             TimeSpan elapsedTime = new TimeSpan(0, 0, 0, 0, (int)(deltaTime * 15.0f));
             // One Update advances the match clock by deltaTime * 15 milliseconds, truncated to
-            // whole milliseconds. With deltaTime 16 that is 240 ms, or 2,400,000 ticks. Against
-            // the four-minute limit of 2,400,000,000 ticks, the match then ends after 1,000
+            // whole milliseconds. With deltaTime 1 that is 15 ms, or 150,000 ticks. Against the
+            // four-minute limit of 2,400,000,000 ticks, the match then ends after 16,000
             // updates. A deltaTime below about 0.067 adds nothing.
             mCurrentMatchTime += elapsedTime.Ticks;
 

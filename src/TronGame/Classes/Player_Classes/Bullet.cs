@@ -22,8 +22,8 @@ namespace TronGame.Classes.Player_Classes
 
         public void UpdatePosition( float deltaTime)
         {
-            // Velocity is in units per second when deltaTime is in seconds; for example, a
-            // velocity of 10 over 0.5 seconds moves the bullet 5 units.
+            // Velocity is in units per update, and deltaTime is 1.0 an update at 60 Hz; for
+            // example, a velocity of 20 moves the bullet 20 units an update.
             mPosition += (mVelocity * deltaTime);
         }
 

@@ -390,8 +390,8 @@ namespace TronGame.Classes.Player_Classes.Ship_Componets
                     }
                 }
             }
-            // Thrust scales with both energy and frame time. For example, energy 3 at 1/60 s gives
-            // a thrust of 0.4.
+            // Thrust scales with both energy and frame time. For example, energy 3 at a deltaTime
+            // of 1.0 gives a thrust of 24.
             mThrustAmount = 8 * mEnergy * deltaTime;
 
         }
