@@ -747,7 +747,7 @@ namespace TronGame.Classes.Game_State_Manager_Classes
         /// Returns true when a equals b or is a prefix of it; any part of b beyond a is ignored.
         /// ("ab", "abc") gives true, ("abc", "ab") gives false, and an empty a always gives true.
         /// </summary>
-        protected bool strcmpLength(string a, string b)
+        protected bool IsPrefixOf(string a, string b)
         {
             for (int I = 0; I < a.Length; I++)
             {

@@ -875,22 +875,22 @@ namespace TronGame.Classes.Game_State_Manager_Classes
 
             // Modes: 4 sky dome, 3 sea, 5 full material with specular, 1 glow/emissive/normal, 2
             // glow/emissive/specular, 7 color and normal only, 6 light beam, 0 anything else.
-            if (strcmpLength("skyDome", modelMeshName))
+            if (IsPrefixOf("skyDome", modelMeshName))
             {
                 ShaderMode = 4;
                 mCityEffect.Parameters["AmbientColor"].SetValue(new Vector3(0.2f, 0.2f, 0.2f));
 
-                if (!(strcmpLength("skyDome", previousModelMeshName)))
+                if (!(IsPrefixOf("skyDome", previousModelMeshName)))
                 {
                     mCityEffect.CurrentTechnique = mCityEffect.Techniques["Color"];
                     mCityEffect.Parameters["ColorTexture"].SetValue(skyDomeColorTexture);
                 }
             }
 
-            else if (strcmpLength("similationSea", modelMeshName))
+            else if (IsPrefixOf("similationSea", modelMeshName))
             {
                 ShaderMode = 3;
-                if (!(strcmpLength("similationSea", previousModelMeshName)))
+                if (!(IsPrefixOf("similationSea", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(simulationSeaColorTexture);
                     mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorNormalSpecular"];
@@ -899,13 +899,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                     mCityEffect.Parameters["SpecularTexture"].SetValue(simulationSeaSpecularTexture);
                 }
             }
-            else if (strcmpLength("bridgeCordLong", modelMeshName))
+            else if (IsPrefixOf("bridgeCordLong", modelMeshName))
             {
                 ShaderMode = 5;
                 mHasGlowMap = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveNormalSpecular"];
 
-                if (!(strcmpLength("bridgeCordLong", previousModelMeshName)))
+                if (!(IsPrefixOf("bridgeCordLong", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mBridgeCordLongMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mBridgeCordLongMaterial.mGlowTexture);
@@ -914,14 +914,14 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                     mCityEffect.Parameters["SpecularTexture"].SetValue(mBridgeCordLongMaterial.mSpecularTexture);
                 }
             }
-            else if (strcmpLength("bridgeCordSmall", modelMeshName))
+            else if (IsPrefixOf("bridgeCordSmall", modelMeshName))
             {
                 ShaderMode = 5;
                 mHasGlowMap = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveNormalSpecular"];
 
 
-                if (!(strcmpLength("bridgeCordSmall", previousModelMeshName)))
+                if (!(IsPrefixOf("bridgeCordSmall", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mBridgeCordSmallMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mBridgeCordSmallMaterial.mGlowTexture);
@@ -931,13 +931,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 }
             }
 
-            else if (strcmpLength("pillarOut", modelMeshName))
+            else if (IsPrefixOf("pillarOut", modelMeshName))
             {
                 ShaderMode = 1;
                 mHasGlowMap = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveNormal"];
 
-                if (!(strcmpLength("pillarOut", previousModelMeshName)))
+                if (!(IsPrefixOf("pillarOut", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mCityPillarMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mCityPillarMaterial.mGlowTexture);
@@ -945,13 +945,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                     mCityEffect.Parameters["NormalTexture"].SetValue(mCityPillarMaterial.mNormalTexture);
                 }
             }
-            else if (strcmpLength("bridgePillar", modelMeshName))
+            else if (IsPrefixOf("bridgePillar", modelMeshName))
             {
                 ShaderMode = 1;
                 mHasGlowMap = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveNormal"];
 
-                if (!(strcmpLength("bridgePillar", previousModelMeshName)))
+                if (!(IsPrefixOf("bridgePillar", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mBridgePillarMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mBridgePillarMaterial.mGlowTexture);
@@ -960,13 +960,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 }
             }
 
-            else if (strcmpLength("bridgeEndPillar", modelMeshName))
+            else if (IsPrefixOf("bridgeEndPillar", modelMeshName))
             {
                 ShaderMode = 5;
                 mHasGlowMap = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveNormal"];
 
-                if (!(strcmpLength("bridgeEndPillar", previousModelMeshName)))
+                if (!(IsPrefixOf("bridgeEndPillar", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mBridgeEndPillarMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mBridgeEndPillarMaterial.mGlowTexture);
@@ -975,13 +975,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 }
             }
 
-            else if (strcmpLength("bridgeEnd", modelMeshName))
+            else if (IsPrefixOf("bridgeEnd", modelMeshName))
             {
                 ShaderMode = 1;
                 mHasGlowMap = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveNormal"];
 
-                if (!(strcmpLength("bridgeEnd", previousModelMeshName)))
+                if (!(IsPrefixOf("bridgeEnd", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mBridgeEndMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mBridgeEndMaterial.mGlowTexture);
@@ -990,13 +990,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 }
             }
 
-            else if (strcmpLength("bridgeFloor", modelMeshName))
+            else if (IsPrefixOf("bridgeFloor", modelMeshName))
             {
                 ShaderMode = 2;
                 mHasGlowMap = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveSpecular"];
 
-                if (!(strcmpLength("bridgeFloor", previousModelMeshName)))
+                if (!(IsPrefixOf("bridgeFloor", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mBridgeFloorMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mBridgeFloorMaterial.mGlowTexture);
@@ -1005,13 +1005,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 }
             }
 
-            else if (strcmpLength("bridgeRail", modelMeshName))
+            else if (IsPrefixOf("bridgeRail", modelMeshName))
             {
                 ShaderMode = 1;
                 mHasGlowMap = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveNormal"];
 
-                if (!(strcmpLength("bridgeRail", previousModelMeshName)))
+                if (!(IsPrefixOf("bridgeRail", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mBridgeRailMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mBridgeRailMaterial.mGlowTexture);
@@ -1020,13 +1020,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 }
             }
 
-            else if (strcmpLength("buildingA", modelMeshName))
+            else if (IsPrefixOf("buildingA", modelMeshName))
             {
                 ShaderMode = 5;
                 mHasGlowMap = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveNormalSpecular"];
 
-                if (!(strcmpLength("buildingA", previousModelMeshName)))
+                if (!(IsPrefixOf("buildingA", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mBuildingAMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mBuildingAMaterial.mGlowTexture);
@@ -1036,13 +1036,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 }
             }
 
-            else if (strcmpLength("buildingB", modelMeshName))
+            else if (IsPrefixOf("buildingB", modelMeshName))
             {
                 ShaderMode = 5;
                 mHasGlowMap = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveNormalSpecular"];
 
-                if (!(strcmpLength("buildingB", previousModelMeshName)))
+                if (!(IsPrefixOf("buildingB", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mBuildingBMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mBuildingBMaterial.mGlowTexture);
@@ -1052,13 +1052,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 }
             }
 
-            else if (strcmpLength("buildingC", modelMeshName))
+            else if (IsPrefixOf("buildingC", modelMeshName))
             {
                 ShaderMode = 5;
                 mHasGlowMap = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveNormalSpecular"];
 
-                if (!(strcmpLength("buildingC", previousModelMeshName)))
+                if (!(IsPrefixOf("buildingC", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mBuildingCMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mBuildingCMaterial.mGlowTexture);
@@ -1068,13 +1068,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 }
             }
 
-            else if (strcmpLength("buildingD", modelMeshName))
+            else if (IsPrefixOf("buildingD", modelMeshName))
             {
                 ShaderMode = 5;
                 mHasGlowMap = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveNormalSpecular"];
 
-                if (!(strcmpLength("buildingD", previousModelMeshName)))
+                if (!(IsPrefixOf("buildingD", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mBuildingDMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mBuildingDMaterial.mGlowTexture);
@@ -1084,13 +1084,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 }
             }
 
-            else if (strcmpLength("buildingE", modelMeshName))
+            else if (IsPrefixOf("buildingE", modelMeshName))
             {
                 ShaderMode = 5;
                 mHasGlowMap = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveNormalSpecular"];
 
-                if (!(strcmpLength("buildingE", previousModelMeshName)))
+                if (!(IsPrefixOf("buildingE", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mBuildingEMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mBuildingEMaterial.mGlowTexture);
@@ -1099,13 +1099,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                     mCityEffect.Parameters["SpecularTexture"].SetValue(mBuildingEMaterial.mSpecularTexture);
                 }
             }
-            else if (strcmpLength("cityBaseGrid", modelMeshName))
+            else if (IsPrefixOf("cityBaseGrid", modelMeshName))
             {
                 ShaderMode = 2;
                 mHasGlowMap = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveSpecular"];
 
-                if (!(strcmpLength("cityBaseGrid", previousModelMeshName)))
+                if (!(IsPrefixOf("cityBaseGrid", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mCityFloorGridMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mCityFloorGridMaterial.mGlowTexture);
@@ -1114,13 +1114,13 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 }
             }
 
-            else if (strcmpLength("cityOutBaseGrid", modelMeshName))
+            else if (IsPrefixOf("cityOutBaseGrid", modelMeshName))
             {
                 ShaderMode = 2;
                 mHasGlowMap = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveSpecular"];
 
-                if (!(strcmpLength("cityOutBaseGrid", previousModelMeshName)))
+                if (!(IsPrefixOf("cityOutBaseGrid", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mCityFloorGridMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mCityFloorGridMaterial.mGlowTexture);
@@ -1129,50 +1129,50 @@ namespace TronGame.Classes.Game_State_Manager_Classes
                 }
             }
 
-            else if (strcmpLength("floatingPillarA", modelMeshName))
+            else if (IsPrefixOf("floatingPillarA", modelMeshName))
             {
                 ShaderMode = 7;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorNormal"];
 
-                if (!(strcmpLength("floatingPillarA", previousModelMeshName)))
+                if (!(IsPrefixOf("floatingPillarA", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mFloatingPillarAMaterial.mColorTexture);
                     mCityEffect.Parameters["NormalTexture"].SetValue(mFloatingPillarAMaterial.mNormalTexture);
                 }
             }
 
-            else if (strcmpLength("floatingPillarB", modelMeshName))
+            else if (IsPrefixOf("floatingPillarB", modelMeshName))
             {
                 ShaderMode = 7;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorNormal"];
 
-                if (!(strcmpLength("floatingPillarB", previousModelMeshName)))
+                if (!(IsPrefixOf("floatingPillarB", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mFloatingPillarBMaterial.mColorTexture);
                     mCityEffect.Parameters["NormalTexture"].SetValue(mFloatingPillarBMaterial.mNormalTexture);
                 }
             }
             
-            else if (strcmpLength("lightBeam", modelMeshName))
+            else if (IsPrefixOf("lightBeam", modelMeshName))
             {
                 ShaderMode = 6;
                 mHasGlowMap = false;
                 pillarBeam = true;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorGlowEmissiveNormal"];
 
-                if (!(strcmpLength("lightBeam", previousModelMeshName)))
+                if (!(IsPrefixOf("lightBeam", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mFloatPillarBeamMaterial.mColorTexture);
                     mCityEffect.Parameters["GlowTexture"].SetValue(mFloatPillarBeamMaterial.mColorTexture);
                 }
             }
 
-            else if (strcmpLength("mRange", modelMeshName))
+            else if (IsPrefixOf("mRange", modelMeshName))
             {
                 ShaderMode = 7;
                 mCityEffect.CurrentTechnique = mCityEffect.Techniques["ColorNormal"];
 
-                if (!(strcmpLength("mRange", previousModelMeshName)))
+                if (!(IsPrefixOf("mRange", previousModelMeshName)))
                 {
                     mCityEffect.Parameters["ColorTexture"].SetValue(mMountainRangeMaterial.mColorTexture);
                     mCityEffect.Parameters["NormalTexture"].SetValue(mMountainRangeMaterial.mNormalTexture);
@@ -1204,104 +1204,104 @@ namespace TronGame.Classes.Game_State_Manager_Classes
             // the shader mode to be returned.
             int ShaderMode = 0;
 
-            if (strcmpLength("skyDome", modelMeshName))
+            if (IsPrefixOf("skyDome", modelMeshName))
             {
                 ShaderMode = 4;
             }
 
-            else if (strcmpLength("similationSea", modelMeshName))
+            else if (IsPrefixOf("similationSea", modelMeshName))
             {
                 ShaderMode = 3;
             }
             
-            else if (strcmpLength("bridgeCordLong", modelMeshName))
+            else if (IsPrefixOf("bridgeCordLong", modelMeshName))
             {
                 ShaderMode = 5;
             }
-            else if (strcmpLength("bridgeCordSmall", modelMeshName))
-            {
-                ShaderMode = 5;
-            }
-
-            else if (strcmpLength("pillarOut", modelMeshName))
-            {
-                ShaderMode = 1;
-            }
-            else if (strcmpLength("bridgePillar", modelMeshName))
-            {
-                ShaderMode = 1;
-            }
-
-            else if (strcmpLength("bridgeEndPillar", modelMeshName))
+            else if (IsPrefixOf("bridgeCordSmall", modelMeshName))
             {
                 ShaderMode = 5;
             }
 
-            else if (strcmpLength("bridgeEnd", modelMeshName))
+            else if (IsPrefixOf("pillarOut", modelMeshName))
+            {
+                ShaderMode = 1;
+            }
+            else if (IsPrefixOf("bridgePillar", modelMeshName))
             {
                 ShaderMode = 1;
             }
 
-            else if (strcmpLength("bridgeFloor", modelMeshName))
+            else if (IsPrefixOf("bridgeEndPillar", modelMeshName))
+            {
+                ShaderMode = 5;
+            }
+
+            else if (IsPrefixOf("bridgeEnd", modelMeshName))
+            {
+                ShaderMode = 1;
+            }
+
+            else if (IsPrefixOf("bridgeFloor", modelMeshName))
             {
                 ShaderMode = 2;
             }
 
-            else if (strcmpLength("bridgeRail", modelMeshName))
+            else if (IsPrefixOf("bridgeRail", modelMeshName))
             {
                 ShaderMode = 1;
             }
 
-            else if (strcmpLength("buildingA", modelMeshName))
+            else if (IsPrefixOf("buildingA", modelMeshName))
             {
                 ShaderMode = 5;
             }
 
-            else if (strcmpLength("buildingB", modelMeshName))
+            else if (IsPrefixOf("buildingB", modelMeshName))
             {
                 ShaderMode = 5;
             }
 
-            else if (strcmpLength("buildingC", modelMeshName))
+            else if (IsPrefixOf("buildingC", modelMeshName))
             {
                 ShaderMode = 5;
             }
 
-            else if (strcmpLength("buildingD", modelMeshName))
+            else if (IsPrefixOf("buildingD", modelMeshName))
             {
                 ShaderMode = 5;
             }
 
-            else if (strcmpLength("buildingE", modelMeshName))
+            else if (IsPrefixOf("buildingE", modelMeshName))
             {
                 ShaderMode = 5;
             }
-            else if (strcmpLength("cityBaseGrid", modelMeshName))
+            else if (IsPrefixOf("cityBaseGrid", modelMeshName))
             {
                 ShaderMode = 2;
             }
 
-            else if (strcmpLength("cityOutBaseGrid", modelMeshName))
+            else if (IsPrefixOf("cityOutBaseGrid", modelMeshName))
             {
                 ShaderMode = 2;
             }
 
-            else if (strcmpLength("floatingPillarA", modelMeshName))
+            else if (IsPrefixOf("floatingPillarA", modelMeshName))
             {
                 ShaderMode = 7;
             }
 
-            else if (strcmpLength("floatingPillarB", modelMeshName))
+            else if (IsPrefixOf("floatingPillarB", modelMeshName))
             {
                 ShaderMode = 7;
             }
 
-            else if (strcmpLength("lightBeam", modelMeshName))
+            else if (IsPrefixOf("lightBeam", modelMeshName))
             {
                 ShaderMode = 6;
             }
 
-            else if (strcmpLength("mRange", modelMeshName))
+            else if (IsPrefixOf("mRange", modelMeshName))
             {
                 ShaderMode = 7;
             }
